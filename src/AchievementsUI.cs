@@ -204,10 +204,10 @@ public class AchievementsUI : SingletonBehaviour<AchievementsUI>
       }
 
       allRank += achievementViews[i].Rank;
-      allRankMaximum += achievementViews[i].RankMaximum;
+      allRankMaximum += achievementViews[i].RankMaximum + 1;
     }
 
-    // Counts claimed tiers across all achievements against the sum of the last tier indexes.
+    // Counts claimed tiers across all achievements against the number of tiers.
     textmeshCounter.text = string.Format(DalrilinLocale.Get("Achievements:Completed"), allRank + "/" + allRankMaximum);
   }
 }

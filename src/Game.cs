@@ -643,7 +643,7 @@ public class Game : SingletonBehaviour<Game> {
 	
 	private IEnumerator CoroutineStart() {
 		IsPaused = true;
-		yield return GameCatUI.Show(Status.None);
+		yield return GameCatUI.Show(Status.Playing);
 		IsPaused = false;
 	}
 	

@@ -260,9 +260,8 @@ public class GameLevelCompleteUI : SingletonBehaviour<GameLevelCompleteUI>
 
 			DalrilinAudio.Play("Star");
 
-			// The energy text changes when the second star appears, while energy was granted for
-			// the first star.
-			if (i == 1)
+			// The energy text changes when the first star appears, the star that grants energy.
+			if (i == 0)
 			{
 				textMeshEnergy.text = "+1";
 			}

@@ -108,14 +108,14 @@ public class GamePauseUI : SingletonBehaviour<GamePauseUI> {
 	}
 	
 	/// <summary>
-	/// Leaving the level through the confirmation logs the event under the name LevelComplete with
+	/// Leaving the level through the confirmation logs the event under the name LevelLeave with
 	/// the current level and score.
 	/// </summary>
 	private void ButtonYes_OnClick() {
 		DalrilinAd.ShowInterstitial("LevelLeave");
 		Main.Transition("LevelSelect");
 
-		DalrilinAnalytics.Log("LevelComplete", new System.Collections.Generic.Dictionary<string, string>{
+		DalrilinAnalytics.Log("LevelLeave", new System.Collections.Generic.Dictionary<string, string>{
 			{ "level", Game.CurrentLevel + string.Empty },
 			{ "score", Game.Score       + string.Empty },
 		});

@@ -340,7 +340,7 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 			buttonsLevels[i].Stars = GamePrefs.Stars[i];
 			buttonsLevels[i].Locked = i > levelMe;
 		}
-		levelMe = levelMe < buttonsLevels.Count ? levelMe : buttonsLevels.Count;
+		levelMe = levelMe < buttonsLevels.Count ? levelMe : buttonsLevels.Count - 1;
 		// Shifts the map so the current level button sits at the origin.
 		map.transform.position -= buttonsLevels[levelMe].transform.position;
 		int count = Math.Min(buttonsLevels.Count, Game.config.levels.Length) - 1;

@@ -111,7 +111,7 @@ public class MessagesUI : SingletonBehaviour<MessagesUI>
 			item.UserID = Messages.RequestsData[i].FromUserID;
 			item.Name = Messages.RequestsData[i].FromName;
 			// Any data other than "askfor", including null, is treated as a gift.
-			item.Type = Messages.RequestsData[i].Data == "askfor" ? RequestType.Ask : RequestType.Receive;
+			item.Type = Messages.RequestsData[i].Data == "askfor" ? RequestType.Send : RequestType.Receive;
 			item.OnAccepted += this.requestView_OnAccepted;
 			
 			this.requestViews.Add(item);
@@ -132,7 +132,7 @@ public class MessagesUI : SingletonBehaviour<MessagesUI>
         // Removal comes first, so the deleted ID is gone from the data before the reply is sent.
         Messages.DeleteRequest(requestView.ID);
 
-        if (requestView.Type == RequestType.Ask)
+        if (requestView.Type == RequestType.Send)
 		{
             Messages.SendEnergy(new string[] { requestView.UserID } );
         }

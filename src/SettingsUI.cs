@@ -111,8 +111,6 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
         Popup.OnShow += Popup_OnShow;
         Popup.OnHide += Popup_OnHide;
 
-        // tabs.OnChange is added here but never removed in OnDisable, so each disable and enable
-        // cycle adds one more handler and RefreshStats then runs once per subscription.
         tabs.OnChange += tabs_OnChange;
         toggleSound.OnToggle += toggleSound_OnToggle;
         toggleMusic.OnToggle += toggleMusic_OnToggle;
@@ -139,6 +137,7 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
         Popup.OnShow -= Popup_OnShow;
         Popup.OnHide -= Popup_OnHide;
 
+        tabs.OnChange -= tabs_OnChange;
         toggleSound.OnToggle -= toggleSound_OnToggle;
         toggleMusic.OnToggle -= toggleMusic_OnToggle;
         buttonNextLanguage.OnClick -= buttonNextLanguage_OnClick;
