@@ -1,0 +1,7 @@
+// Stand-in for the Google billing plugin (GoogleSkuInfo): a product's price. The stand-in sends none.
+public class GoogleSkuInfo
+{
+	public string productId { get; set; }
+	public long priceAmountMicros { get; set; }
+	public string priceCurrencyCode { get; set; }
+}
