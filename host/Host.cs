@@ -103,7 +103,7 @@ public static class Host
 
 		DalrilinAd ad = dalrilin.AddComponent<DalrilinAd>();
 		Set(ad, "configurationName", "ads_{0}");
-		Set(ad, "defaultConfigurationFile", Load("ads.json"));
+		Set(ad, "defaultConfigurationFile", Load("ads_Android Google.json"));
 		Set(ad, "tapJoyActions", new List<DalrilinAd.TapjoyAction> {
 			new DalrilinAd.TapjoyAction { name = "Level 1", androidKey = "LEVEL_1" },
 			new DalrilinAd.TapjoyAction { name = "Level 2", androidKey = "LEVEL_2" },
