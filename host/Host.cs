@@ -59,6 +59,16 @@ public static class Host
 
 		dalrilin.AddComponent<DalrilinPrefs>().timeAutoSave = 10f;
 
+		string host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST");
+		string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+		// Before DalrilinConfig: its answer to "auxs" asks for the config, so DalrilinNet must have
+		// marked the session authenticated first.
+		DalrilinNet net = dalrilin.AddComponent<DalrilinNet>();
+		Set(net, "hostnameRelease", string.IsNullOrEmpty(host) ? "localhost" : host);
+		Set(net, "portRelease", string.IsNullOrEmpty(port) ? 7777 : int.Parse(port));
+		Set(net, "hostnameDebug", string.IsNullOrEmpty(host) ? "localhost" : host);
+		Set(net, "portDebug", string.IsNullOrEmpty(port) ? 7777 : int.Parse(port));
+
 		DalrilinConfig config = dalrilin.AddComponent<DalrilinConfig>();
 		config.configurationName = "config";
 		config.defaultConfigFile = Load("config.json");
@@ -74,14 +84,6 @@ public static class Host
 			audio.listSound.AddRange(Clips(name + "0", name + "1"));
 		// Combo voices are played by name from the sound list (src/Game.cs).
 		audio.listSound.AddRange(Clips(Voice.voices));
-
-		string host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST");
-		string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-		DalrilinNet net = dalrilin.AddComponent<DalrilinNet>();
-		Set(net, "hostnameRelease", string.IsNullOrEmpty(host) ? "localhost" : host);
-		Set(net, "portRelease", string.IsNullOrEmpty(port) ? 7777 : int.Parse(port));
-		Set(net, "hostnameDebug", string.IsNullOrEmpty(host) ? "localhost" : host);
-		Set(net, "portDebug", string.IsNullOrEmpty(port) ? 7777 : int.Parse(port));
 
 		List<DalrilinStore.Item> items = new List<DalrilinStore.Item>();
 		string[] packs = { "Handful of Gems", "Pouch of Gems", "Bag of Gems", "Chest of Gems" };
