@@ -256,7 +256,7 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 				// position rather than snapped there.
 				if(framesInLevels[l][i] == avatarFrameMe && avatarFrameMe.GetComponent<MoveCoroutine>() != null)
 				{
-					MoveCoroutine.Move(avatarFrameMe, p, 1.0f, false);
+					MoveCoroutine.Move(avatarFrameMe, p, 1.0f, true);
 				}
 				else
 				{
