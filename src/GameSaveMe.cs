@@ -95,8 +95,6 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 			}
 		}
 		
-		Game.BubblesAdditional += Game.config.levels[Game.CurrentLevel].saveMe.bonusBubbles;
-		
 		yield return null;
 		
 		GameIntro.Instance.enabled = true;
