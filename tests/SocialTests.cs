@@ -42,6 +42,7 @@ public class SocialTests
 		finally
 		{
 			Achievements.OnAchievementComplete -= onComplete;
+			AchievementsPrefs.Progress = new SmartList<int>();
 			World.Remove("Achievements");
 		}
 	}
@@ -91,6 +92,8 @@ public class SocialTests
 		}
 		finally
 		{
+			AchievementsPrefs.Rank = new SmartList<int>();
+			AchievementsPrefs.Progress = new SmartList<int>();
 			World.Remove("Achievements", "CurrencyHUD");
 			HudSemaphore.SetValue(null, semaphore);
 		}
