@@ -197,6 +197,21 @@ public class EconomyTests : IDisposable
 		Assert.Equal("5/8", Text(p + "/Energy"));
 		Assert.False(World.Make(p + "/ButtonBuyIncreaseLimit").activeSelf);
 
+		// Logged out, Ask opens the Facebook sign-in offer (a stand-in popup for the Social scene's).
+		FB.TestSignOut();
+		PropertyInfo offer = typeof(SocialUI).GetProperty("PopupOffer");
+		object previous = offer.GetValue(null);
+		offer.SetValue(null, World.Make("/Energy/SocialOffer").AddComponent<Popup>());
+		try
+		{
+			Click(p + "/ButtonAskFriend");
+			Assert.True(SocialUI.PopupOffer.IsVisible);
+		}
+		finally
+		{
+			offer.SetValue(null, previous);
+		}
+
 		Click(p + "/ButtonClose");
 		World.Frames(15);
 		Assert.False(EnergyUI.Popup.gameObject.activeSelf);
@@ -269,8 +284,9 @@ public class EconomyTests : IDisposable
 	[Fact]
 	public void BillingFetchesPricesAndRestoresOwnedPurchases()
 	{
-		// Billing answered "supported" to the init at start.
-		Assert.True(DalrilinStore.CanPurchase);
+		// Billing answers "supported" to the init at start, and the store then queries the inventory.
+		World.Until(() => DalrilinStore.CanPurchase);
+		World.Frames(3);
 		List<string> succeeded = new List<string>();
 		Callback<string, int> success = (name, count) => succeeded.Add(name);
 		DalrilinStore.OnPurchaseSuccess += success;
@@ -401,6 +417,8 @@ public class EconomyTests : IDisposable
 	[Fact]
 	public void PowerUpPackBoughtFromTheOffer()
 	{
+		string previous = Application.loadedLevelName;
+		// On the map the offer does not pause a level.
 		Application.LoadLevel("LevelSelect");
 		World.Frames(1);
 		try
@@ -440,7 +458,7 @@ public class EconomyTests : IDisposable
 		finally
 		{
 			ResetStore();
-			Application.LoadLevel("Loading");
+			Application.LoadLevel(previous);
 			World.Frames(1);
 		}
 	}
