@@ -142,7 +142,13 @@ public class Pathway : MonoBehaviour {
 	
 	private void Update() {
 		// The level scene runs its first frame before the Game scene it loads exists.
-		if(Game.Instance == null || Game.IsPaused)
+		if(Game.Instance == null)
+			return;
+		// An empty track is fed even while the opening cat pauses the game, so GameShoot's first
+		// Update finds colours on the board to load its ammo from.
+		if(bubbles.Count == 0)
+			Feed();
+		if(Game.IsPaused)
 			return;
 		
 		Feed();
