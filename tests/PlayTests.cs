@@ -31,6 +31,285 @@ public class PlayTests : IDisposable
 		Assert.True(Pathway.all[0].Bubbles.Last().W >= Pathway.all[0].WMaximum * 0.3f);
 	}
 
+	[Fact]
+	public void PathwayFeedsTheWaveTouchingAndRollsItForward() // rule: a chain fed and moved
+	{
+		Build(Level(GameMode.Classic, new[] { 6 }, new[] { 0, 1, 2 }));
+		Pathway pathway = Ready();
+		Assert.Equal(6, pathway.Bubbles.Count);
+		Assert.Equal(6, Game.BubblesRemaining);
+		for (int k = 1; k < pathway.Bubbles.Count; k++)
+			Assert.Equal(Pathway.config.distance, pathway.Bubbles[k].W - pathway.Bubbles[k - 1].W, 3);
+		PathwayBubble front = pathway.Bubbles.Last();
+		Assert.Equal(-4 + front.W, front.transform.position.x, 3);
+
+		// One second at config speed x level speed x modifier 1.
+		float w = front.W;
+		World.Frames(20);
+		Assert.Equal(w + Pathway.config.speed, front.W, 2);
+	}
+
+	[Fact]
+	public void GameShootLoadsAmmoFromTheBoardAndAShotJoinsTheChain() // J32
+	{
+		Build(Level(GameMode.Classic, new[] { 4 }, new[] { 0 }));
+		Pathway pathway = Ready();
+		// Aiming and firing need the mouse and raycasts; the ammo load and a fired ball are reached.
+		Assert.Equal("#0", Game.Character.Muzzle.transform.GetChild(0).name);
+		Assert.Equal("NextRed", Platform.Current.Next.SpriteName);
+		Assert.Equal("NextRed", Platform.Current.Nexter.SpriteName);
+
+		GameObject ball = Shoot(1, pathway.Bubbles[1]);
+		World.Frames(1);
+		PathwayBubble bubble = ball.GetComponent<PathwayBubble>();
+		Assert.Equal(5, pathway.Bubbles.Count);
+		Assert.Same(pathway, bubble.Pathway);
+		Assert.Equal(1, bubble.ColorID);
+		Assert.Equal(0, Game.Chain);
+		Assert.Equal(0, Game.Score);
+		for (int k = 1; k < pathway.Bubbles.Count; k++)
+			Assert.Equal(Pathway.config.distance, pathway.Bubbles[k].W - pathway.Bubbles[k - 1].W, 3);
+	}
+
+	[Fact]
+	public void AMatchClearsItsRunAndAPulledBackPartCombosIntoAHorseshoe() // J33, rule: a run cleared and scored
+	{
+		Game.Config.Level level = Level(GameMode.Classic, new[] { 5, 5 }, new[] { 0 });
+		level.scores = new[] { 50, 100, 200 };
+		Build(level);
+		Pathway pathway = Ready();
+		// Back to front: red red green green red.
+		pathway.Bubbles[2].Paint(1);
+		pathway.Bubbles[3].Paint(1);
+
+		Shoot(1, pathway.Bubbles[2]);
+		// The greens clear: 3 x scorePerBubble; the front red is pulled back to the reds.
+		Assert.Equal(3 * Game.config.scorePerBubble, Game.Score);
+		Assert.Equal(1, Game.Combo);
+		Assert.Equal(3, pathway.Bubbles.Count);
+		Assert.True(pathway.IsPulling);
+
+		// It joins them: a second match in the combo, scoring scorePerCombo more; the combo ends.
+		World.Until(() => Game.Combo == 0, 2);
+		Assert.Equal(6 * Game.config.scorePerBubble + Game.config.scorePerCombo, Game.Score);
+		Assert.Equal(2, Game.Stars);
+		Assert.Equal(1, Game.Chain);
+		Assert.Equal(3, Game.Matched[0]);
+		Assert.Equal(3, Game.Matched[1]);
+		Assert.Equal(new[] { 0, 1, 0, 0, 0 }, Game.Horseshoes.ToArray());
+	}
+
+	[Fact]
+	public void AClearedBoardEndsTheWaveAndTheLastIsWonByItsConditions() // J34, rule: a wave ended, a level won by its conditions
+	{
+		Build(Level(GameMode.Classic, new[] { 2, 3 }, new[] { 0 },
+			new ScoreCondition { amount = 70 }, new ColorCondition { color = 0, amount = 7 }, new HorseshoeCondition { horseshoe = 0, amount = 2 }));
+		Pathway pathway = Ready();
+		Shoot(0, pathway.Bubbles[0]);
+		World.Until(() => Game.CurrentWave == 1, 1);
+		Assert.True(GameIntro.Instance.enabled);
+		Assert.False(Game.IsPaused);
+
+		// Second wave: 3 and the shot; now 70 points, 7 red and two single-match horseshoes.
+		pathway = Ready();
+		Assert.Equal(3, pathway.Bubbles.Count);
+		Shoot(0, pathway.Bubbles[0]);
+		Popup catWin = World.Make("/Game/CatWin").GetComponent<Popup>();
+		World.Until(() => catWin.IsVisible, 1);
+		Assert.True(Game.IsPaused);
+		World.Until(() => GameLevelCompleteUI.Popup.IsVisible, 6);
+	}
+
+	[Fact]
+	public void ATimeLevelComboAddsATimeBubbleThatGivesTime() // J35
+	{
+		World.Start();
+		TimeBubble.config = new TimeBubble.Config { requiredCombo = 1, time = 10 };
+		Build(Level(GameMode.Time, new[] { 5, 5 }, new[] { 0 }));
+		Pathway pathway = Ready();
+		pathway.Bubbles[3].Paint(1);
+		pathway.Bubbles[4].Paint(1);
+
+		// The reds clear: the combo reaches 1 and one of the greens left becomes a time bubble.
+		Shoot(0, pathway.Bubbles[1]);
+		Assert.Equal(2, pathway.Bubbles.Count);
+		PathwayBubble time = pathway.Bubbles.Find(b => b.GetComponent<TimeBubble>() != null);
+		Assert.NotNull(time.GetComponent<SpecialBubble>());
+		Assert.Equal(1, time.ColorID);
+
+		float remaining = Game.TimeRemaining;
+		Shoot(1, time);
+		Assert.True(Game.TimeRemaining > remaining + 9);
+	}
+
+	[Fact]
+	public void ACastPowerUpUsesStockStartsItsCooldownAndSlowsTheChain() // J36
+	{
+		World.Start();
+		StorePrefs.IsPowerUpUnlocked[5] = true;
+		StorePrefs.PowerUpAmount[5] = 2;
+		StorePrefs.PowerUpRank[5] = 0;
+		Build(Level(GameMode.Classic, new[] { 4 }, new[] { 0 }));
+		Pathway pathway = Ready();
+		string slot = "/Game/HUD/PowerUps/#5";
+		Assert.Equal("PowerUpSlow", GameObject.Find(slot + "/Icon").GetComponent<tk2dSprite>().SpriteName);
+
+		Click(slot);
+		Assert.Equal(1, StorePrefs.PowerUpAmount[5]);
+		Assert.Equal("1", Text(slot + "/Amount"));
+		Assert.Equal("PowerUpUsed", LastEvent().name);
+		Assert.Equal(1f, GameObject.Find(slot + "/Cooldown").GetComponent<tk2dUIProgressBar>().Value);
+
+		// Slow down: half speed for 10 s; a cast while cooling down does nothing.
+		World.Frames(1);
+		float w = pathway.Bubbles[0].W;
+		World.Frames(20);
+		Assert.Equal(w + Pathway.config.speed / 2, pathway.Bubbles[0].W, 2);
+		Click(slot);
+		Assert.Equal(1, StorePrefs.PowerUpAmount[5]);
+	}
+
+	[Fact]
+	public void TheHudShowsTimeConditionsStarsAndChain() // J37
+	{
+		Game.Config.Level level = Level(GameMode.Time, new[] { 2, 2 }, new[] { 0 }, new ScoreCondition { amount = 1000 });
+		level.time = 75;
+		Build(level);
+		World.Frames(1);
+		string h = "/Game/HUD/Objective/";
+		Assert.Equal("01:15", Text(h + "Wheel/Text"));
+		Assert.Equal("ModeTime", GameObject.Find(h + "Wheel/Mode").GetComponent<tk2dSprite>().SpriteName);
+		Assert.Equal("0/1000", Text(h + "Conditions/ScoreCondition/Text"));
+		Assert.Null(GameObject.Find(h + "Wheel/Stars/#0"));
+
+		Pathway pathway = Ready();
+		Shoot(0, pathway.Bubbles[0]);
+		Assert.Equal("30/1000", Text(h + "Conditions/ScoreCondition/Text"));
+		Assert.NotNull(GameObject.Find(h + "Wheel/Stars/#0"));
+		Assert.Equal("1", Text("/Game/HUD/BottomLeft/Chain/Text"));
+	}
+
+	[Fact]
+	public void PauseContinueAndLeaveTheLevel() // J38
+	{
+		Build(Level(GameMode.Classic, new[] { 4 }, new[] { 0 }));
+		Ready();
+		Click("/Game/HUD/ButtonPause");
+		Assert.True(Game.IsPaused);
+		Assert.True(GamePauseUI.Popup.IsVisible);
+		World.Frames(12);
+		Click("/Game/PopupPause/ButtonContinue");
+		Assert.False(Game.IsPaused);
+		World.Until(() => !GamePauseUI.Popup.IsMoving, 1);
+		Assert.False(GamePauseUI.Popup.gameObject.activeSelf);
+
+		Click("/Game/HUD/ButtonPause");
+		World.Frames(12);
+		Click("/Game/PopupPause/ButtonMenu");
+		Assert.True(GamePauseUI.PopupAreYouSure.IsVisible);
+		World.Frames(12);
+		// Leaving is logged as LevelLeave, not as a win.
+		Click("/Game/PopupAreYouSure/ButtonYes");
+		AnalyticsEvent leave = LastEvent();
+		Assert.Equal("LevelLeave", leave.name);
+		Assert.Equal(index + "", leave.arguments["level"]);
+		World.Until(() => Application.loadedLevelName == "LevelSelect", 2);
+	}
+
+	[Fact]
+	public void OutOfTimeTheSaveMeOfferGivesBonusTime() // J39
+	{
+		Game.Config.Level level = Level(GameMode.Time, new[] { 4 }, new[] { 0 }, new ScoreCondition { amount = 1000 });
+		level.time = 2;
+		level.saveMe.bonusTime = 15;
+		Build(level);
+		World.Until(() => GameSaveMeUI.Popup.IsVisible, 12);
+		Assert.True(Game.IsPaused);
+		Assert.Equal(DalrilinLocale.Get("Game:SaveMe:Time"), Text("/Game/PopupSaveMe/Caption"));
+		Assert.Equal("+15", Text("/Game/PopupSaveMe/Bonus/Text"));
+		World.Frames(12);
+
+		Click("/Game/PopupSaveMe/ButtonSaveFree");
+		Assert.Equal("SaveUsed", LastEvent().name);
+		Assert.Equal("1", LastEvent().arguments["reason"]);
+		World.Until(() => !Game.IsPaused, 3);
+		Assert.True(Game.TimeRemaining > 14);
+		Assert.False(GameSaveMeUI.Popup.IsVisible);
+	}
+
+	[Fact]
+	public void AOneStarWinSavesProgressAndPaysCoinsAndEnergy() // J40
+	{
+		Build(Level(GameMode.Classic, new[] { 2 }, new[] { 0 }));
+		GamePrefs.Level = index;
+		GamePrefs.Scores[index] = 0;
+		GamePrefs.Stars[index] = 0;
+		Currency.Energy = 1;
+		int coins = Currency.Coins;
+		Pathway pathway = Ready();
+		Shoot(0, pathway.Bubbles[0]);
+		World.Until(() => GameLevelCompleteUI.Popup.IsVisible, 6);
+
+		Assert.Equal(index + 1, GamePrefs.Level);
+		Assert.Equal(30, GamePrefs.Scores[index]);
+		Assert.Equal(1, GamePrefs.Stars[index]);
+		// The first star's coins and the single-match horseshoe's.
+		Assert.Equal(coins + (Game.config.levels[index].rewardCoins[0] + Game.config.coinsPerHorseshoe[0]) * Currency.CoinModifier, Currency.Coins);
+		Assert.Equal(2, Currency.Energy);
+		string c = "/Game/PopupLevelComplete/Content/";
+		World.Until(() => Text(c + "Rewards/Energy/Amount") == "+1", 3);
+		Assert.Equal(string.Format(DalrilinLocale.Get("Game:Level"), index + 1), Text(c + "CurrentLevel"));
+
+		Click(c + "ButtonNext");
+		World.Until(() => Application.loadedLevelName == "LevelSelect", 2);
+	}
+
+	[Fact]
+	public void AFailedConditionLosesAndTheDeclinedSaveShowsTheLostScreen() // J41, rule: a level lost by its conditions
+	{
+		Build(Level(GameMode.Classic, new[] { 2 }, new[] { 0 }, new ScoreCondition { amount = 30 }, new HorseshoeCondition { horseshoe = 1, amount = 1 }));
+		Pathway pathway = Ready();
+		Shoot(0, pathway.Bubbles[0]);
+		World.Until(() => GameSaveMeUI.Popup.IsVisible, 4);
+		World.Frames(12);
+		Click("/Game/PopupSaveMe/ButtonClose");
+		World.Until(() => GameLevelLostUI.Popup.IsVisible, 6);
+		Assert.True(Game.IsPaused);
+		Assert.Equal("30", Text("/Game/PopupLevelLost/Content/Rewards/Score"));
+		Assert.Equal("LevelLost", LastEvent().name);
+
+		// Restart: one energy, the level again.
+		Currency.Energy = 2;
+		World.Frames(12);
+		Click("/Game/PopupLevelLost/Content/ButtonRestart");
+		Assert.Equal(1, Currency.Energy);
+		World.Until(() => GameObject.Find("/Game") == null, 2);
+	}
+
+	[Fact]
+	public void AClearedGiftBubbleIsRevealedAndPaidBeforeTheLevelCompletePopup() // J42 (and J35's GiftBubble)
+	{
+		World.Start();
+		Gift.config = new Gift.Config { gifts = new[] { new Gift.Config.Gift { type = "Gems", chance = 1, amount = 3 } } };
+		GameSpecial.config = new GameSpecial.Config { timeGift = 0.5f, timePowerUp = 1000 };
+		Game.Config.Level level = Level(GameMode.Classic, new[] { 2 }, new[] { 0 });
+		level.chancesGift = new float[] { 100 };
+		Build(level);
+		Pathway pathway = Ready();
+		World.Until(() => PathwayBubble.all.Exists(b => b.GetComponent<GiftBubble>() != null), 2);
+		level.chancesGift[0] = 0;
+		int gems = Currency.Gems;
+		Shoot(0, pathway.Bubbles[0]);
+		Assert.Equal(1, Gift.Count);
+
+		// After the win cat the overlay shows the gift; two taps (Back here) take it.
+		World.Until(() => GameObject.Find("/Gift/OverlayGift") != null, 6);
+		Assert.False(GameLevelCompleteUI.Popup.IsVisible);
+		World.Until(() => { Input.PressKey(KeyCode.Escape); return GameLevelCompleteUI.Popup.IsVisible; }, 6);
+		Assert.Equal(gems + 3, Currency.Gems);
+		Assert.Equal(0, Gift.Count);
+	}
+
 	Game.Config.Level[] levels;
 	int index, prefsLevel, prefsScore, prefsStars;
 	string scene;
@@ -41,6 +320,7 @@ public class PlayTests : IDisposable
 	/// <summary>Level 0 of the config with the test's waves (bubbles per wave), colours and conditions; no random specials.</summary>
 	static Game.Config.Level Level(GameMode mode, int[] bubbles, int[] colors, params ICondition[] conditions)
 	{
+		World.Start();
 		Game.Config.Level level = Game.config.levels[0];
 		level.mode = mode;
 		level.time = mode == GameMode.Time ? 60 : 0;
@@ -61,7 +341,6 @@ public class PlayTests : IDisposable
 	/// <summary>Plays the level and builds its scenes; Dispose leaves them again.</summary>
 	void Build(Game.Config.Level level)
 	{
-		World.Start();
 		levels = Game.config.levels;
 		index = levels.Length - 1;
 		scene = Application.loadedLevelName;
