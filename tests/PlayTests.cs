@@ -515,6 +515,12 @@ public class PlayTests : IDisposable
 		{
 			Application.LoadLevel(scene);
 			World.Frames(40);
+			// A scene change the test started may have landed meanwhile.
+			if (Application.loadedLevelName != scene)
+			{
+				Application.LoadLevel(scene);
+				World.Frames(1);
+			}
 		}
 		finally
 		{
