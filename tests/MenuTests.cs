@@ -8,14 +8,21 @@ using Xunit;
 /// Menu, level map, level info, tutorials, quit prompt, back key, rate prompt, settings, feedback,
 /// debug menu and help. Each test builds the scene objects its classes look up, marks the UI scene
 /// roots kept across level loads as Scene.Load does, and removes them at the end; tests that load
-/// a level go back to "Loading", where the boot leaves the game.
+/// a level go back to "Loading", where the boot leaves the game. The clean-up runs in Dispose, so a
+/// failing test leaves nothing behind for the next.
 /// </summary>
-public class MenuTests
+public class MenuTests : IDisposable
 {
 	// Application.Quit only raises the stand-in's quit flag (it ends PlayerLoop.Run; Step goes on).
 	static readonly FieldInfo quitRequested = typeof(Application).GetField("quitRequested", BindingFlags.NonPublic | BindingFlags.Static);
 	// CurrencyHUD.OnDestroy sets its holder count to -1 for good, so the count is put back afterwards.
 	static readonly FieldInfo hudHolders = typeof(CurrencyHUD).GetField("semaphore", BindingFlags.NonPublic | BindingFlags.Static);
+
+	static readonly string debugBuild = Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD");
+
+	// The holder count before Hud() built the bar; the overlay's sprite J10 watches.
+	int held = int.MinValue;
+	tk2dSprite shade;
 
 	static bool Quitting
 	{
@@ -92,29 +99,40 @@ public class MenuTests
 		World.Until(() => Application.loadedLevelName == scene && !Main.Overlay.activeSelf);
 	}
 
-	static void Leave(params string[] roots)
+	/// <summary>Removes every root these tests build and undoes a quit, then goes back to "Loading".</summary>
+	public void Dispose()
 	{
-		World.Remove(roots);
-		Application.LoadLevel("Loading");
+		// A transition still running would load its scene during the next test (one frame lets a
+		// transition just asked for turn the overlay on).
 		World.Frames(1);
+		World.Until(() => !Main.Overlay.activeSelf || Quitting);
+		quitRequested.SetValue(null, false);
+		Main.Overlay.SetActive(false);
+		UnityEngine.Object.Destroy(shade);
+		World.Remove("Menu", "LevelSelect", "Game", "PowerUpSelect", "Social", "Tutorial", "Rate", "Settings", "Feedback", "Help");
+		if (held != int.MinValue)
+		{
+			World.Remove("CurrencyHUD");
+			hudHolders.SetValue(null, held);
+		}
+		ParseCloudSync.Instance.enabled = false;
+		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debugBuild);
+		if (Application.loadedLevelName != "Loading")
+		{
+			Application.LoadLevel("Loading");
+			World.Frames(1);
+		}
 	}
 
-	/// <summary>The persistent currency bar that CurrencyHUD.Acquire slides in; returns the old holder count.</summary>
-	static int Hud()
+	/// <summary>The persistent currency bar that CurrencyHUD.Acquire slides in.</summary>
+	void Hud()
 	{
-		int held = (int)hudHolders.GetValue(null);
+		held = (int)hudHolders.GetValue(null);
 		string bar = "/CurrencyHUD/CurrencyHUD";
 		Texts(bar, "Left/CoinsBoard/ValueText", "Left/GemsBoard/ValueText", "EnergyBoard/ValueText", "EnergyBoard/Next");
 		Items(bar, "Left/CoinsBoard/ButtonPlus", "Left/GemsBoard/ButtonPlus", "Left/FreeGems/Button", "EnergyBoard/ButtonPlus", "Left/CoinsBoard/Requests");
 		Kept("CurrencyHUD").AddComponent<CurrencyHUD>();
 		hudHolders.SetValue(null, 0);
-		return held;
-	}
-
-	static void Unhud(int held)
-	{
-		World.Remove("CurrencyHUD");
-		hudHolders.SetValue(null, held);
 	}
 
 	static void BuildMap(int buttons)
@@ -250,7 +268,7 @@ public class MenuTests
 	public void J10_TransitionFadesTheOverlayAroundTheLoadAndNullQuits()
 	{
 		World.Start();
-		tk2dSprite shade = Main.Overlay.AddComponent<tk2dSprite>();
+		shade = Main.Overlay.AddComponent<tk2dSprite>();
 		GameObject map = World.Make("/LevelSelect");
 
 		Main.Transition("Menu");
@@ -268,11 +286,6 @@ public class MenuTests
 		Assert.Equal("Menu", Application.loadedLevelName);
 		Assert.Equal(1f, shade.color.a, 3);
 		World.Frames(2);
-
-		quitRequested.SetValue(null, false);
-		Main.Overlay.SetActive(false);
-		UnityEngine.Object.Destroy(shade);
-		Leave();
 	}
 
 	[Fact]
@@ -314,7 +327,6 @@ public class MenuTests
 		World.Frames(1);
 		Assert.False(Game.IsPaused);
 		Assert.False(GamePauseUI.Popup.IsVisible);
-		Leave("Game");
 	}
 
 	[Fact]
@@ -344,9 +356,6 @@ public class MenuTests
 		Click("/Menu/PopupQuit/ButtonYes");
 		World.Until(() => Quitting);
 
-		quitRequested.SetValue(null, false);
-		Main.Overlay.SetActive(false);
-		Leave("Menu");
 	}
 
 	[Fact]
@@ -372,9 +381,6 @@ public class MenuTests
 		Click("/Menu/Menu/ButtonPlay");
 		Arrive("LevelSelect");
 		Assert.True(menu == null);
-
-		ParseCloudSync.Instance.enabled = false;
-		Leave();
 	}
 
 	[Fact]
@@ -388,7 +394,7 @@ public class MenuTests
 		GamePrefs.Stars[1] = 1;
 		Application.LoadLevel("LevelSelect");
 		World.Frames(1);
-		int held = Hud();
+		Hud();
 		BuildMap(4);
 		World.Frames(1);
 
@@ -405,8 +411,6 @@ public class MenuTests
 
 		Click("/LevelSelect/ButtonHome");
 		Arrive("Menu");
-		Unhud(held);
-		Leave();
 	}
 
 	[Fact]
@@ -417,15 +421,13 @@ public class MenuTests
 		QuietMapStart();
 		GamePrefs.Level = 6;
 		GamePrefs.LevelLast = 6;
-		int held = Hud();
+		Hud();
 		BuildMap(4);
 		// LevelSelectUI.Start then indexes the buttons with the level clamped to the configuration
 		// only (src/LevelSelectUI.cs:136-140), which throws here; reported, not asserted.
 		Record.Exception(() => World.Frames(1));
 		Assert.Equal(new Vector3(-3f, -7f, 0f), GameObject.Find("/LevelSelect/Map").transform.position);
 
-		Unhud(held);
-		World.Remove("LevelSelect");
 	}
 
 	[Fact]
@@ -458,7 +460,6 @@ public class MenuTests
 		Assert.Equal("Play", Logged().name);
 		Assert.Equal("2", Logged().arguments["level"]);
 		Arrive("Level2");
-		Leave("PowerUpSelect", "Social");
 	}
 
 	[Fact]
@@ -486,7 +487,6 @@ public class MenuTests
 		Assert.Equal(0, Currency.Energy);
 		Assert.Equal("1", Logged().arguments["level"]);
 		Arrive("Level1");
-		Leave("Tutorial");
 	}
 
 	[Fact]
@@ -508,7 +508,6 @@ public class MenuTests
 		Hidden(RateUI.Popup);
 
 		RatePrefs.Never = false;
-		World.Remove("Rate");
 	}
 
 	[Fact]
@@ -544,7 +543,6 @@ public class MenuTests
 		Assert.False(RateUI.Popup.IsVisible);
 
 		RatePrefs.Never = false;
-		World.Remove("Rate");
 	}
 
 	[Fact]
@@ -556,7 +554,7 @@ public class MenuTests
 		DalrilinAudio.Music = true;
 		StatsPrefs.Games = 7;
 		StatsPrefs.PlayTime = 3725;
-		int held = Hud();
+		Hud();
 		BuildSettings();
 		World.Frames(1);
 
@@ -588,8 +586,6 @@ public class MenuTests
 		Hidden(SettingsUI.Popup);
 		DalrilinAudio.Sound = true;
 		DalrilinAudio.Music = true;
-		World.Remove("Settings");
-		Unhud(held);
 	}
 
 	[Fact]
@@ -600,7 +596,7 @@ public class MenuTests
 		// when the current one alone is subscribed.
 		World.Start();
 		FB.TestSignOut();
-		int held = Hud();
+		Hud();
 		BuildSettings();
 		tk2dUIToggleButtonGroup tabs = Get<tk2dUIToggleButtonGroup>("/Settings/PopupSettings/Tabs");
 		tk2dTextMesh games = Get<tk2dTextMesh>("/Settings/PopupSettings/Content/Stats/Games/Score");
@@ -622,8 +618,6 @@ public class MenuTests
 
 		SettingsUI.Popup.Hide();
 		Hidden(SettingsUI.Popup);
-		World.Remove("Settings");
-		Unhud(held);
 	}
 
 	[Fact]
@@ -653,14 +647,12 @@ public class MenuTests
 		Assert.False(FeedbackUI.Popup.IsVisible);
 		Assert.True(RateUI.Popup.IsVisible);
 
-		World.Remove("Feedback", "Rate");
 	}
 
 	[Fact]
 	public void J61_DebugMenuOnlyInDebugBuildsGrantsKravaAndClearsData()
 	{
 		World.Start();
-		string build = Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD");
 		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null);
 		Items("/Menu/Debug", "ButtonKrava", "ButtonClear");
 		Texts("/Menu/Debug", "Message");
@@ -691,9 +683,6 @@ public class MenuTests
 		Assert.False(Store.IsPowerUpUnlocked(6));
 		Assert.True(StorePrefs.IsCharacterUnlocked[0]);
 		Assert.True(MainPrefs.Version_2_0_0);
-
-		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", build);
-		World.Remove("Menu");
 	}
 
 	[Fact]
@@ -713,6 +702,5 @@ public class MenuTests
 		Shown(popup);
 		Click("/Help/PopupHelp/ButtonClose");
 		Hidden(popup);
-		World.Remove("Help");
 	}
 }
