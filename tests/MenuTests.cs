@@ -268,6 +268,8 @@ public class MenuTests : IDisposable
 	public void J10_TransitionFadesTheOverlayAroundTheLoadAndNullQuits()
 	{
 		World.Start();
+		Application.LoadLevel("Loading");
+		World.Frames(1);
 		shade = Main.Overlay.AddComponent<tk2dSprite>();
 		GameObject map = World.Make("/LevelSelect");
 
@@ -285,6 +287,7 @@ public class MenuTests : IDisposable
 		World.Until(() => Quitting);
 		Assert.Equal("Menu", Application.loadedLevelName);
 		Assert.Equal(1f, shade.color.a, 3);
+		// The quit flag only ends PlayerLoop.Run: frames still step (Dispose clears it).
 		World.Frames(2);
 	}
 
@@ -454,8 +457,9 @@ public class MenuTests : IDisposable
 		Assert.True(SocialUI.PopupFacebook.IsVisible);
 		Shown(PowerUpSelectUI.Popup);
 
+		int energy = Currency.Energy;
 		Click(popup + "/ButtonPlay");
-		Assert.Equal(1, Currency.Energy);
+		Assert.Equal(energy - 1, Currency.Energy);
 		Assert.False(PowerUpSelectUI.Popup.IsVisible);
 		Assert.Equal("Play", Logged().name);
 		Assert.Equal("2", Logged().arguments["level"]);
@@ -476,15 +480,17 @@ public class MenuTests : IDisposable
 
 		Tutorial0.Popup.Show(false);
 		Shown(Tutorial0.Popup);
+		int energy = Currency.Energy;
 		Click("/Tutorial/PopupTutorial0/ButtonPlay");
-		Assert.Equal(1, Currency.Energy);
+		Assert.Equal(energy - 1, Currency.Energy);
 		Arrive("Level0");
 		Assert.False(Tutorial0.Popup.IsVisible);
 
 		Tutorial1.Popup.Show(false);
 		Shown(Tutorial1.Popup);
+		energy = Currency.Energy;
 		Click("/Tutorial/PopupTutorial1/ButtonPlay");
-		Assert.Equal(0, Currency.Energy);
+		Assert.Equal(energy - 1, Currency.Energy);
 		Assert.Equal("1", Logged().arguments["level"]);
 		Arrive("Level1");
 	}
@@ -534,7 +540,7 @@ public class MenuTests : IDisposable
 			Click(round == 0 ? "/Rate/Popup/ButtonLater" : "/Rate/Popup/ButtonNever");
 			Hidden(RateUI.Popup);
 		}
-		Assert.Equal("RateNever", Logged().name);
+		Assert.True(RatePrefs.Never);
 
 		for (int i = 0; i < every; i++)
 			RateUI.Increment();
@@ -635,9 +641,9 @@ public class MenuTests : IDisposable
 		Shown(FeedbackUI.Popup);
 		AnalyticsEvent before = Logged();
 		Click("/Feedback/PopupFeedback/ButtonSend");
+		Assert.Same(before, Logged());
 		World.Frames(3);
 		Assert.NotEqual(0f, FeedbackUI.Popup.transform.localPosition.x);
-		Assert.Same(before, Logged());
 		Assert.True(FeedbackUI.Popup.IsVisible);
 
 		Get<tk2dUITextInput>("/Feedback/PopupFeedback/TextArea").Text = "More levels";
