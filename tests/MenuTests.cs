@@ -659,19 +659,20 @@ public class MenuTests : IDisposable
 	public void J61_DebugMenuOnlyInDebugBuildsGrantsKravaAndClearsData()
 	{
 		World.Start();
+		Action build = () =>
+		{
+			Items("/Menu/Debug", "ButtonKrava", "ButtonClear");
+			Texts("/Menu/Debug", "Message");
+			World.Make("/Menu").AddComponent<MenuDebugUI>();
+			World.Frames(1);
+		};
 		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null);
-		Items("/Menu/Debug", "ButtonKrava", "ButtonClear");
-		Texts("/Menu/Debug", "Message");
-		World.Make("/Menu").AddComponent<MenuDebugUI>();
-		World.Frames(1);
+		build();
 		Assert.Null(GameObject.Find("/Menu/Debug"));
 		World.Remove("Menu");
 
 		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "1");
-		Items("/Menu/Debug", "ButtonKrava", "ButtonClear");
-		Texts("/Menu/Debug", "Message");
-		World.Make("/Menu").AddComponent<MenuDebugUI>();
-		World.Frames(1);
+		build();
 		Click("/Menu/Debug/ButtonKrava");
 		Assert.Equal(9000, Currency.Coins);
 		Assert.Equal(1337, Currency.Gems);
