@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class NetTests
+{
+	/// <summary>
+	/// Steps frames until the condition holds, giving other threads (the loopback server, the prefs
+	/// save) up to 30 s of real time: World.Until counts game time, which a busy machine outruns.
+	/// </summary>
+	internal static void UntilThreads(Func<bool> condition)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (watch.Elapsed.TotalSeconds > 30) throw new TimeoutException("Condition not reached in 30 s.");
+			World.Frames(1);
+			Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>Waits for the socket and signs in with the device, as LoadingUI does on connect.</summary>
+	static void Authenticate()
+	{
+		World.Start();
+		UntilThreads(() => DalrilinNet.Socket.IsConnected);
+		uint before = DalrilinNet.UserID;
+		DalrilinNet.AuthenticateWithDevice();
+		UntilThreads(() => DalrilinNet.IsAuthenticated && DalrilinNet.UserID != before);
+	}
+
+	/// <summary>
+	/// Puts a configuration in the server's folder, dated after the client's stored time, and signs
+	/// in, which makes the game ask for it. Returns the date the server will send.
+	/// </summary>
+	static int Serve(string name, string text, int stored)
+	{
+		string path = Path.Combine(World.Configs, name + ".json");
+		File.WriteAllText(path, text);
+		int time = Math.Max((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), stored + 1);
+		File.SetLastWriteTimeUtc(path, DateTimeOffset.FromUnixTimeSeconds(time).UtcDateTime);
+		Authenticate();
+		return time;
+	}
+
+	static string Bundled(string file)
+	{
+		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", file));
+	}
+
+	static string[] ReadBin(string file)
+	{
+		using (BinaryReader reader = new BinaryReader(File.OpenRead(Path.Combine(Application.persistentDataPath, file))))
+			return new[] { reader.ReadString(), reader.ReadString() };
+	}
+
+	// J06
+	[Fact]
+	public void ConnectsAndAuthenticatesWithTheDevice()
+	{
+		Authenticate();
+		Assert.True(DalrilinNet.IsAuthenticated);
+		Assert.NotEqual(0u, DalrilinNet.UserID);
+		Assert.Equal(AuthenticationType.Device, DalrilinNet.AuthenticationType);
+	}
+
+	// J04
+	[Fact]
+	public void ServerConfigReplacesTheBundledConfig()
+	{
+		World.Start();
+		string bundled = Bundled("config.json");
+		int coins = Currency.config.coinsDefault;
+		string changed = Regex.Replace(bundled, "\"coinsDefault\":\\s*\\d+", "\"coinsDefault\": " + (coins + 277));
+		try
+		{
+			int time = Serve("config", changed, DalrilinConfigPrefs.TimeModified);
+			UntilThreads(() => Currency.config.coinsDefault == coins + 277);
+			Assert.Equal(time, DalrilinConfigPrefs.TimeModified);
+			string[] cache = ReadBin("config.bin");
+			Assert.Equal(changed, cache[0]);
+			Assert.Equal(CoreTests.Sha1(changed), cache[1]);
+		}
+		finally
+		{
+			int time = Serve("config", bundled, DalrilinConfigPrefs.TimeModified);
+			UntilThreads(() => DalrilinConfigPrefs.TimeModified == time);
+		}
+		Assert.Equal(coins, Currency.config.coinsDefault);
+	}
+
+	// J05
+	[Fact]
+	public void AdConfigFromTheServerDecidesTheInterstitials()
+	{
+		World.Start();
+		string bundled = Bundled("ads_Android Google.json");
+		string changed = bundled.Replace("\"occurrences\": [", "\"occurrences\": [\n\t\t{\"name\": \"J05\", \"every\": 2},");
+		Assert.NotEqual(bundled, changed);
+		try
+		{
+			int time = Serve("ads_Android Google", changed, DalrilinAdPrefs.TimeModified);
+			UntilThreads(() => DalrilinAdPrefs.TimeModified == time);
+			Assert.Equal(changed, ReadBin("adConfig.bin")[0]);
+
+			// Unknown to the bundled config, the counter would only rise; the served one shows an ad
+			// on every second call and starts counting again.
+			DalrilinAdPrefs.Occurances["J05"] = 0;
+			DalrilinAd.ShowInterstitial("J05");
+			Assert.Equal(1, DalrilinAdPrefs.Occurances["J05"]);
+			DalrilinAd.ShowInterstitial("J05");
+			Assert.Equal(0, DalrilinAdPrefs.Occurances["J05"]);
+		}
+		finally
+		{
+			int time = Serve("ads_Android Google", bundled, DalrilinAdPrefs.TimeModified);
+			UntilThreads(() => DalrilinAdPrefs.TimeModified == time);
+		}
+	}
+
+	// J07
+	[Fact]
+	public void AnalyticsEventsAreQueuedAndSent()
+	{
+		Authenticate();
+		DalrilinAnalytics.Log("J07", new Dictionary<string, string> { { "level", "3" } });
+		Assert.True(DalrilinAnalyticsPrefs.HasPendingEvents);
+		Assert.Contains(DalrilinAnalyticsPrefs.List, e => e.name == "J07" && e.arguments["level"] == "3");
+
+		UntilThreads(() => !DalrilinAnalyticsPrefs.HasPendingEvents);
+		Assert.Empty(DalrilinAnalyticsPrefs.List);
+	}
+
+	[Fact]
+	public void NetStreamCarriesEveryTypeUserRECSends()
+	{
+		World.Start();
+		string big = new string('x', 3000);
+		DeviceInfo device = new DeviceInfo { deviceModel = "Ме model" };
+		NetStream stream = new NetStream();
+		stream.Write(-7);
+		stream.Write(4000000000u);
+		stream.Write("Ме ü");
+		stream.Write<string>(null);
+		stream.Write(new List<string> { "a", "", big });
+		stream.Write(new List<int> { 1, -2, int.MaxValue });
+		stream.Write(new Dictionary<string, string> { { "k", "v" }, { "ключ", "" } });
+		stream.Write(device);
+		stream.Write(AuthenticationType.GooglePlus);
+		Assert.Equal(stream.Size, BitConverter.ToInt32(stream.Data, 0));
+
+		stream.Seek(0);
+		int i; uint u; string s, empty; List<string> strings; List<int> ints; Dictionary<string, string> pairs;
+		DeviceInfo info; AuthenticationType type;
+		stream.Read(out i);
+		stream.Read(out u);
+		stream.Read(out s);
+		stream.Read(out empty);
+		stream.Read(out strings);
+		stream.Read(out ints);
+		stream.Read(out pairs);
+		stream.Read(out info);
+		stream.Read(out type);
+
+		Assert.Equal(-7, i);
+		Assert.Equal(4000000000u, u);
+		Assert.Equal("Ме ü", s);
+		Assert.Equal("", empty);
+		Assert.Equal(new List<string> { "a", "", big }, strings);
+		Assert.Equal(new List<int> { 1, -2, int.MaxValue }, ints);
+		Assert.Equal(new Dictionary<string, string> { { "k", "v" }, { "ключ", "" } }, pairs);
+		Assert.Equal(device.deviceUniqueIdentifier, info.deviceUniqueIdentifier);
+		Assert.Equal("Ме model", info.deviceModel);
+		Assert.Equal(device.operatingSystem, info.operatingSystem);
+		Assert.Equal(AuthenticationType.GooglePlus, type);
+	}
+}
