@@ -36,6 +36,7 @@ public class BootTests
 		// The connection made during loading is replayed: the device signs in.
 		NetTests.UntilThreads(() => DalrilinNet.IsAuthenticated && DalrilinNet.UserID != user);
 
+		// The menu turned cloud sync on; it starts off in the world the other tests share.
 		ParseCloudSync.Instance.enabled = false;
 		World.Remove("Menu");
 	}

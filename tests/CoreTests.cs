@@ -78,6 +78,7 @@ public class CoreTests
 		Assert.False(CurrencyPrefs.Instance.Dirty);
 	}
 
+	// Rule of J03: one bad hash wipes every prefs class and is reported.
 	[Fact]
 	public void CorruptPrefsAreAllClearedAndReported()
 	{
@@ -116,6 +117,7 @@ public class CoreTests
 		}
 	}
 
+	// Rule of J04: config.bin is used only while its hash matches.
 	[Fact]
 	public void ConfigCacheWithABadHashFallsBackToTheBundledFile()
 	{
@@ -150,6 +152,7 @@ public class CoreTests
 		World.Remove("ConfigProbe");
 	}
 
+	// Rule of J03/J04/J08: parse errors are logged with their line.
 	[Fact]
 	public void JsonErrorsReportTheirLine()
 	{
@@ -159,6 +162,7 @@ public class CoreTests
 		Assert.Equal(1, Assert.Throws<JSON.Exception>(() => JSON.Parse("{\"a\": tru}")).Line);
 	}
 
+	// Rule: DalrilinCoroutine's float waits and chains, which every timed job rests on.
 	[Fact]
 	public void CoroutinesWaitSecondsAndChain()
 	{

@@ -67,6 +67,12 @@ public class NetTests
 		Assert.True(DalrilinNet.IsAuthenticated);
 		Assert.NotEqual(0u, DalrilinNet.UserID);
 		Assert.Equal(AuthenticationType.Device, DalrilinNet.AuthenticationType);
+
+		// A lost connection signs out; the game reconnects by itself.
+		DalrilinNet.Socket.Disconnect();
+		Assert.False(DalrilinNet.IsAuthenticated);
+		Authenticate();
+		Assert.True(DalrilinNet.IsAuthenticated);
 	}
 
 	// J04
@@ -136,6 +142,7 @@ public class NetTests
 		Assert.Empty(DalrilinAnalyticsPrefs.List);
 	}
 
+	// Rule of J04-J07: the wire format of every type UserREC sends.
 	[Fact]
 	public void NetStreamCarriesEveryTypeUserRECSends()
 	{
