@@ -317,6 +317,15 @@ public class PlayTests : IDisposable
 	GameSpecial.Config special;
 	TimeBubble.Config timeBubble;
 
+	/// <summary>Keeps the configs a test may replace before it builds its level.</summary>
+	public PlayTests()
+	{
+		World.Start();
+		gifts = Gift.config;
+		special = GameSpecial.config;
+		timeBubble = TimeBubble.config;
+	}
+
 	/// <summary>Level 0 of the config with the test's waves (bubbles per wave), colours and conditions; no random specials.</summary>
 	static Game.Config.Level Level(GameMode mode, int[] bubbles, int[] colors, params ICondition[] conditions)
 	{
@@ -347,9 +356,6 @@ public class PlayTests : IDisposable
 		prefsLevel = GamePrefs.Level;
 		prefsScore = GamePrefs.Scores[index];
 		prefsStars = GamePrefs.Stars[index];
-		gifts = Gift.config;
-		special = GameSpecial.config;
-		timeBubble = TimeBubble.config;
 		Game.config.levels = (Game.Config.Level[])levels.Clone();
 		Game.config.levels[index] = level;
 		FB.TestSignOut();
