@@ -292,6 +292,34 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void PopupSlidesInAndOutRaisingItsEventsAndEndsItsWait()
+	{
+		Popup popup = Add<Popup>("/Help/Popup");
+		popup.positionHidden = new Vector3(0f, -10f, 0f);
+		List<string> events = new List<string>();
+		popup.OnShow += p => events.Add("show");
+		popup.OnHide += p => events.Add("hide");
+		World.Frames(2);
+		Assert.False(popup.gameObject.activeSelf);
+
+		popup.Show();
+		Assert.True(popup.gameObject.activeSelf && popup.IsMoving);
+		Assert.Same(popup, Popup.Current);
+		World.Until(() => !popup.IsMoving);
+		Assert.Equal(Vector3.zero, popup.transform.localPosition);
+		Coroutine wait = popup.Wait();
+		World.Frames(5);
+		Assert.False(wait.IsDone);
+
+		popup.Hide();
+		World.Until(() => wait.IsDone);
+		Assert.Equal(new Vector3(0f, -10f, 0f), popup.transform.localPosition);
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.Null(Popup.Current);
+		Assert.Equal(new[] { "show", "hide" }, events);
+	}
+
+	[Fact]
 	public void J11_BackKeyClosesTheMapPopupThenLeavesTheMapAndTogglesPauseInALevel()
 	{
 		World.Start();
