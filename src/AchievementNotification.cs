@@ -45,8 +45,9 @@ public class AchievementNotification : MonoBehaviour {
     /// </summary>
     IEnumerator CoroutineShow() {
         do {
-            string title = titles.Dequeue();
-            int rank = ranks.Dequeue();
+            // Left in the queue until it has been shown, so a Show meanwhile only queues.
+            string title = titles.Peek();
+            int rank = ranks.Peek();
             textMeshTitle.text = title;
             // rank must lie between 0 and STAR_COUNT; any other value indexes outside the star
             // list.
@@ -60,6 +61,8 @@ public class AchievementNotification : MonoBehaviour {
             yield return RotateCoroutine.Decelerate(offsetInner, new Vector3(0, 0, 0), 0.5f);
             yield return 3.0f;
             yield return RotateCoroutine.Rotate(offsetOutter, new Vector3(0, 0, -90), 0.5f);
+            titles.Dequeue();
+            ranks.Dequeue();
         } while (ranks.Count > 0);
         gameObject.SetActive(false);
     }

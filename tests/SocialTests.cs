@@ -37,6 +37,15 @@ public class SocialTests
 			Assert.Equal("Combo Amateur", notification.FindChild(inner + "Title").GetComponent<tk2dTextMesh>().text);
 			Assert.True(notification.FindChild(inner + "Ribbon/Star #0").activeSelf);
 			Assert.False(notification.FindChild(inner + "Ribbon/Star #1").activeSelf);
+			// A second completion during the display waits for its turn, then shows in full.
+			tk2dTextMesh title = notification.FindChild(inner + "Title").GetComponent<tk2dTextMesh>();
+			Achievements.MadeChain(100);
+			World.Frames(1);
+			Assert.Equal("Combo Amateur", title.text);
+			string chain = DalrilinLocale.Get("Achievements:2:Title:0");
+			World.Until(() => title.text == chain);
+			World.Frames(20);
+			Assert.True(notification.activeSelf);
 			World.Until(() => !notification.activeSelf);
 		}
 		finally
