@@ -1,43 +1,7 @@
-using UnityEngine;
-
 /// <summary>
-/// The tutorial for level index 0 (shown as level 1), opened from its level button instead of
-/// the level info popup. Play starts the level as the level info popup does: it costs one energy,
-/// or opens the energy popup when there is none.
+/// The tutorial for level index 0 (shown as level 1).
 /// </summary>
-public class Tutorial0 : SingletonBehaviour<Tutorial0> {
+public class Tutorial0 : TutorialUI<Tutorial0> {
 
-	tk2dUIItem buttonPlay;
-	tk2dUIItem buttonClose;
-
-	public static Popup Popup { get; private set; }
-
-	void Awake() {
-		buttonPlay = GameObject.Find("/Tutorial/PopupTutorial0/ButtonPlay").GetComponent<tk2dUIItem>();
-		buttonClose = GameObject.Find("/Tutorial/PopupTutorial0/ButtonClose").GetComponent<tk2dUIItem>();
-		Popup = Popup.Find("/Tutorial/PopupTutorial0");
-	}
-
-	void OnEnable() {
-		buttonPlay.OnClick += buttonPlay_OnClick;
-		buttonClose.OnClick += buttonClose_OnClick;
-	}
-
-	void OnDisable() {
-		buttonPlay.OnClick -= buttonPlay_OnClick;
-		buttonClose.OnClick -= buttonClose_OnClick;
-	}
-
-	void buttonPlay_OnClick() {
-		if (Currency.TrySpendEnergy(1)) {
-			Popup.Hide();
-			Game.Play(0);
-		} else {
-			EnergyUI.Popup.Show();
-		}
-	}
-
-	void buttonClose_OnClick() {
-		Popup.Hide();
-	}
+	protected override int Level { get { return 0; } }
 }
