@@ -28,25 +28,14 @@ public class EconomyTests : IDisposable
 		Balances(100, 10, 3);
 		int coinsSpent = StatsPrefs.CoinsSpent, gemsSpent = StatsPrefs.GemsSpent, energySpent = StatsPrefs.EnergySpent;
 		int coinsCollected = StatsPrefs.CoinsCollected;
-		int events = 0;
-		Callback count = () => events++;
-		Currency.OnCoinsChanged += count;
-		Currency.OnGemsChanged += count;
-		Currency.OnEnergyChanged += count;
-		try
+		int events = BalanceEvents(() =>
 		{
 			Assert.True(Currency.TrySpendCoins(40));
 			Assert.True(Currency.TrySpendGems(10));
 			Assert.True(Currency.TrySpendEnergy(1));
 			Currency.Coins += 50;
 			Currency.Energy = 99;
-		}
-		finally
-		{
-			Currency.OnCoinsChanged -= count;
-			Currency.OnGemsChanged -= count;
-			Currency.OnEnergyChanged -= count;
-		}
+		});
 		Assert.Equal(5, events);
 		Assert.Equal(110, Currency.Coins);
 		Assert.Equal(0, Currency.Gems);
@@ -63,23 +52,12 @@ public class EconomyTests : IDisposable
 	{
 		Balances(10, 2, 0);
 		int spent = StatsPrefs.CoinsSpent + StatsPrefs.GemsSpent + StatsPrefs.EnergySpent;
-		int events = 0;
-		Callback count = () => events++;
-		Currency.OnCoinsChanged += count;
-		Currency.OnGemsChanged += count;
-		Currency.OnEnergyChanged += count;
-		try
+		int events = BalanceEvents(() =>
 		{
 			Assert.False(Currency.TrySpendCoins(11));
 			Assert.False(Currency.TrySpendGems(3));
 			Assert.False(Currency.TrySpendEnergy(1));
-		}
-		finally
-		{
-			Currency.OnCoinsChanged -= count;
-			Currency.OnGemsChanged -= count;
-			Currency.OnEnergyChanged -= count;
-		}
+		});
 		Assert.Equal(0, events);
 		Assert.Equal(10, Currency.Coins);
 		Assert.Equal(2, Currency.Gems);
@@ -591,6 +569,27 @@ public class EconomyTests : IDisposable
 		{
 			WheelOfFortune.Cost = 0;
 		}
+	}
+
+	/// <summary>How many coin, gem and energy change events the action raises.</summary>
+	static int BalanceEvents(Action action)
+	{
+		int events = 0;
+		Callback count = () => events++;
+		Currency.OnCoinsChanged += count;
+		Currency.OnGemsChanged += count;
+		Currency.OnEnergyChanged += count;
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Currency.OnCoinsChanged -= count;
+			Currency.OnGemsChanged -= count;
+			Currency.OnEnergyChanged -= count;
+		}
+		return events;
 	}
 
 	static void Balances(int coins, int gems, int energy)
