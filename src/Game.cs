@@ -165,9 +165,9 @@ public class Game : SingletonBehaviour<Game> {
 			SingletonBehaviour<Game>.Instance.time = value;
 			OnTimeRemainingChanged();
 			
-			// Only timed levels end on the clock; a level with time 0 can never finish here even
-			// if the value goes negative.
-			if(config.levels[CurrentLevel].time != 0 && SingletonBehaviour<Game>.Instance.time <= 0)
+			// Only timed levels in play end on the clock; a level with time 0 can never finish here
+			// even if the value goes negative, nor a paused one whose save-me counts the time up.
+			if(config.levels[CurrentLevel].time != 0 && !IsPaused && SingletonBehaviour<Game>.Instance.time <= 0)
 				SingletonBehaviour<Game>.Instance.FinishWithConditions();
 		}
 	}

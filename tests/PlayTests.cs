@@ -217,24 +217,27 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void OutOfTimeTheSaveMeOfferGivesBonusTime() // J39
+	public void OutOfTimeTheSaveMeOfferGivesBonusTime() // J39, rule: the clock judges only a level in play
 	{
 		Game.Config.Level level = Level(GameMode.Time, new[] { 4 }, new[] { 0 }, new ScoreCondition { amount = 1000 });
 		level.time = 2;
-		level.saveMe.bonusTime = 15;
+		level.saveMe.bonusTime = 5;
 		Build(level);
 		World.Until(() => GameSaveMeUI.Popup.IsVisible, 12);
 		Assert.True(Game.IsPaused);
 		Assert.Equal(DalrilinLocale.Get("Game:SaveMe:Time"), Text("/Game/PopupSaveMe/Caption"));
-		Assert.Equal("+15", Text("/Game/PopupSaveMe/Bonus/Text"));
+		Assert.Equal("+5", Text("/Game/PopupSaveMe/Bonus/Text"));
 		World.Frames(12);
 
 		Click("/Game/PopupSaveMe/ButtonSaveFree");
 		Assert.Equal("SaveUsed", LastEvent().name);
 		Assert.Equal("1", LastEvent().arguments["reason"]);
 		World.Until(() => !Game.IsPaused, 3);
-		Assert.True(Game.TimeRemaining > 14);
-		Assert.False(GameSaveMeUI.Popup.IsVisible);
+		Assert.True(Game.TimeRemaining > 4);
+		// The offer stays away while the bonus runs; when it runs out, the level is judged again.
+		World.Until(() => Game.IsPaused || GameSaveMeUI.Popup.IsVisible, 6);
+		Assert.True(Game.TimeRemaining <= 0);
+		World.Until(() => GameSaveMeUI.Popup.IsVisible, 4);
 	}
 
 	[Fact]
