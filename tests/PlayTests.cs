@@ -7,8 +7,8 @@ using Xunit;
 /// Playing a level (J31-J42) and the rules the level rests on. Each test plays a level of its own,
 /// put in place of the last configured level, through Game.Play; Build then lays out the Level and
 /// Game scenes (and the resident UI scenes they call: PowerUpSelect, Social, Gift) the way the
-/// classes look them up. The pathway is a straight track from x -4 to 4 (WMaximum 8).
-/// Physics isn't simulated, so shots are colour balls fired from just above their target.
+/// classes look them up. The pathway is a straight track from x -4 to 4 (WMaximum 8). The mouse
+/// (screen x/y = world x/y) aims and fires; Shoot fires a ball of a chosen colour from just above its target.
 /// </summary>
 public class PlayTests : IDisposable
 {
@@ -25,7 +25,10 @@ public class PlayTests : IDisposable
 		// The first bubbles wait at the start of the track.
 		Assert.Equal(0f, Pathway.all[0].Bubbles.Last().W);
 
-		World.Until(() => !Game.IsPaused, 6);
+		// A tap skips the cat's 3.5 s of tooltip.
+		Mouse(0, 0, true);
+		Mouse(0, 0, false);
+		World.Until(() => !Game.IsPaused, 1);
 		Assert.False(cat.IsVisible);
 		World.Until(() => !GameIntro.Instance.enabled, 3);
 		Assert.True(Pathway.all[0].Bubbles.Last().W >= Pathway.all[0].WMaximum * 0.3f);
@@ -50,25 +53,68 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void GameShootLoadsAmmoFromTheBoardAndAShotJoinsTheChain() // J32
+	public void GameShootAimsAndFiresWithTheMouseAndATapOnThePlatformShiftsTheAmmo() // J32
 	{
-		Build(Level(GameMode.Classic, new[] { 4 }, new[] { 0 }));
+		Build(Level(GameMode.Shots, new[] { 4 }, new[] { 0 }));
 		Pathway pathway = Ready();
-		// Aiming and firing need the mouse and raycasts; the ammo load and a fired ball are reached.
+		// The ammo is loaded from the board; the board turns green, so the red shot matches nothing.
 		Assert.Equal("#0", Game.Character.Muzzle.transform.GetChild(0).name);
 		Assert.Equal("NextRed", Platform.Current.Next.SpriteName);
 		Assert.Equal("NextRed", Platform.Current.Nexter.SpriteName);
+		for (int k = 0; k < 4; k++)
+			pathway.Bubbles[k].Paint(1);
 
-		GameObject ball = Shoot(1, pathway.Bubbles[1]);
+		// Pressed over the Background, moved, released: the shot flies toward the last point aimed at.
+		Vector3 muzzle = Game.Character.Muzzle.transform.position;
+		Vector3 target = (pathway.Bubbles[1].transform.position + pathway.Bubbles[2].transform.position) / 2;
+		Mouse(3, 2, true);
+		Mouse(target.x, target.y, true);
+		Mouse(target.x, target.y, false);
+		World.Frames(1);
+		ShotBubble shot = Assert.Single(ShotBubble.all);
+		Assert.Equal((new Vector3(target.x, target.y) - muzzle).normalized * GameShoot.config.velocityInitial, shot.Velocity);
+		Assert.Equal(19, Game.ShotsRemaining);
+
+		GameObject ball = shot.gameObject;
+		World.Until(() => ShotBubble.all.Count == 0, 2);
 		World.Frames(1);
 		PathwayBubble bubble = ball.GetComponent<PathwayBubble>();
 		Assert.Equal(5, pathway.Bubbles.Count);
 		Assert.Same(pathway, bubble.Pathway);
-		Assert.Equal(1, bubble.ColorID);
+		Assert.Equal(0, bubble.ColorID);
 		Assert.Equal(0, Game.Chain);
 		Assert.Equal(0, Game.Score);
 		for (int k = 1; k < pathway.Bubbles.Count; k++)
 			Assert.Equal(Pathway.config.distance, pathway.Bubbles[k].W - pathway.Bubbles[k - 1].W, 3);
+
+		// The reload, 0.2 s after firing while the shot still flew, drew green; a tap on the platform
+		// shifts the queue red, red, green to red, green, red without a shot.
+		Assert.Equal("NextGreen", Platform.Current.Nexter.SpriteName);
+		Mouse(0, -3, true);
+		Mouse(0, -3, false);
+		Assert.Equal("NextGreen", Platform.Current.Next.SpriteName);
+		Assert.Equal("NextRed", Platform.Current.Nexter.SpriteName);
+		Assert.Empty(ShotBubble.all);
+		Assert.Equal(19, Game.ShotsRemaining);
+	}
+
+	[Fact]
+	public void AShotsLevelIsJudgedOnceItsLastShotHasSettled() // rule: a Shots level judged after its last shot
+	{
+		Game.Config.Level level = Level(GameMode.Shots, new[] { 4 }, new[] { 0 });
+		level.shots = 1;
+		Build(level);
+		Ready();
+		// The last shot misses; with bubbles left and no conditions the level is lost, after 25 quiet frames.
+		Mouse(3, 2, true);
+		Mouse(3, 2, false);
+		Assert.Equal(0, Game.ShotsRemaining);
+		World.Frames(1);
+		World.Until(() => ShotBubble.all.Count == 0, 2);
+		World.Frames(20);
+		Assert.False(Game.IsPaused);
+		World.Until(() => GameSaveMeUI.Popup.IsVisible, 4);
+		Assert.Equal(DalrilinLocale.Get("Game:SaveMe:Shots"), Text("/Game/PopupSaveMe/Caption"));
 	}
 
 	[Fact]
@@ -406,8 +452,12 @@ public class PlayTests : IDisposable
 			World.Make("/Gift/OverlayGift/Step2/Gifts/" + name);
 		Add<Gift>("/Gift");
 
-		// Level: background, the platform placeholder and a pathway through its points.
-		World.Make("/Level/Background");
+		// Level: background (behind the platforms, over the play area), the platform placeholder and a
+		// pathway through its points. Tapped objects have a BoxCollider.
+		GameObject background = World.Make("/Level/Background");
+		background.transform.localPosition = new Vector3(0, 0, 1);
+		background.transform.localScale = new Vector3(12.8f, 8, 1);
+		background.AddComponent<BoxCollider>();
 		World.Make("/Level/Platform #0").transform.localPosition = new Vector3(0, -3, 0);
 		World.Make("/Level/Pathway/#0").transform.position = new Vector3(-4, 0, 0);
 		World.Make("/Level/Pathway/#1").transform.position = new Vector3(4, 0, 0);
@@ -426,7 +476,7 @@ public class PlayTests : IDisposable
 		Add<Character>(g + "Characters/#0");
 		Add<tk2dSprite>(g + "Platform/Next");
 		Add<tk2dSprite>(g + "Platform/Nexter");
-		Add<Platform>(g + "Platform");
+		Add<Platform>(g + "Platform").gameObject.AddComponent<BoxCollider>();
 		foreach (string name in new[] { "Score", "Time", "Shots" })
 			Add<tk2dTextMesh>(g + "FloatingTexts/" + name).gameObject.AddComponent<FloatingText>();
 		Add<tk2dSprite>(g + "Gift");
@@ -519,6 +569,7 @@ public class PlayTests : IDisposable
 		if (levels == null) return;
 		try
 		{
+			Input.SetMouse(Vector3.zero, false);
 			Application.LoadLevel(scene);
 			World.Frames(40);
 			// A scene change the test started may have landed meanwhile.
@@ -597,6 +648,13 @@ public class PlayTests : IDisposable
 		World.Until(() => Game.Instance != null && !Game.IsPaused && !GameIntro.Instance.enabled && Pathway.all[0].BubblesRemaining == 0
 			&& Pathway.all[0].Bubbles.Count > 0 && Pathway.all[0].Bubbles[0].W >= 0, 15);
 		return Pathway.all[0];
+	}
+
+	/// <summary>Puts the mouse at (x, y) with button 0 held or not, and steps the frame it takes effect.</summary>
+	static void Mouse(float x, float y, bool held)
+	{
+		Input.SetMouse(new Vector3(x, y), held);
+		World.Frames(1);
 	}
 
 	/// <summary>Fires a colour ball at target from one unit above it, as GameShoot fires a loaded one.</summary>

@@ -107,7 +107,7 @@ namespace UnityEngine
 			return parentTransform == null ? q : parentTransform.ToWorld(q);
 		}
 
-		private Vector3 FromWorld(Vector3 p)
+		internal Vector3 FromWorld(Vector3 p)
 		{
 			Vector3 q = parentTransform == null ? p : parentTransform.FromWorld(p);
 			q = Quaternion.Inverse(localRotation) * (q - localPosition);
