@@ -27,6 +27,7 @@ public class LoadingUI : SingletonBehaviour<LoadingUI>
 		Scene.Load("Store");
 		Scene.Load("Achievements");
 		Scene.Load("Settings");
+		Scene.Load("Help");
 		Scene.Load("Currency");
 		Scene.Load("Energy");
 		Scene.Load("WheelOfFortune");

@@ -14,6 +14,7 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
     tk2dTextMesh textMeshLanguage;
     tk2dUIItem buttonNextLanguage;
     tk2dUIItem buttonPreviousLanguage;
+    tk2dUIItem buttonHelp;
     tk2dUIItem buttonRestore;
     GameObject facebookLogin;
     tk2dTextMesh textMeshEarn;
@@ -67,6 +68,7 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
         textMeshLanguage = GameObject.Find("/Settings/PopupSettings/Content/Settings/Language").GetComponent<tk2dTextMesh>();
         buttonNextLanguage = GameObject.Find("/Settings/PopupSettings/Content/Settings/ButtonNextLanguage").GetComponent<tk2dUIItem>();
         buttonPreviousLanguage = GameObject.Find("/Settings/PopupSettings/Content/Settings/ButtonPreviousLanguage").GetComponent<tk2dUIItem>();
+        buttonHelp = GameObject.Find("/Settings/PopupSettings/Content/Settings/ButtonHelp").GetComponent<tk2dUIItem>();
         buttonRestore = GameObject.Find("/Settings/PopupSettings/Content/Settings/ButtonRestore").GetComponent<tk2dUIItem>();
         facebookLogin = GameObject.Find("/Settings/PopupSettings/Content/Settings/FacebookLogin");
         textMeshEarn = GameObject.Find("/Settings/PopupSettings/Content/Settings/FacebookLogin/Earn").GetComponent<tk2dTextMesh>();
@@ -116,6 +118,7 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
         toggleMusic.OnToggle += toggleMusic_OnToggle;
         buttonNextLanguage.OnClick += buttonNextLanguage_OnClick;
         buttonPreviousLanguage.OnClick += buttonPreviousLanguage_OnClick;
+        buttonHelp.OnClick += buttonHelp_OnClick;
         buttonRestore.OnClick += buttonRestore_OnClick;
         buttonLogin.OnClick += buttonLogin_OnClick;
         buttonLogout.OnClick += buttonLogout_OnClick;
@@ -142,6 +145,7 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
         toggleMusic.OnToggle -= toggleMusic_OnToggle;
         buttonNextLanguage.OnClick -= buttonNextLanguage_OnClick;
         buttonPreviousLanguage.OnClick -= buttonPreviousLanguage_OnClick;
+        buttonHelp.OnClick -= buttonHelp_OnClick;
         buttonRestore.OnClick -= buttonRestore_OnClick;
         buttonLogin.OnClick -= buttonLogin_OnClick;
         buttonLogout.OnClick -= buttonLogout_OnClick;
@@ -260,6 +264,7 @@ public class SettingsUI : SingletonBehaviour<SettingsUI>
 
     void buttonHelp_OnClick()
     {
+        HelpUI.Popup.Show(false);
     }
 
     void buttonRestore_OnClick()

@@ -23,6 +23,8 @@ public class BootTests
 		GameObject loading = GameObject.Find("/Loading");
 		loading.AddComponent<LoadingUI>();
 		uint user = DalrilinNet.UserID;
+		// A UI scene's root, which the Help scene brings, kept across level loads once loaded.
+		World.Make("/Help");
 
 		World.Frames(2);
 		Assert.False(menu.activeSelf);
@@ -38,7 +40,10 @@ public class BootTests
 
 		// The menu turned cloud sync on; it starts off in the world the other tests share.
 		ParseCloudSync.Instance.enabled = false;
-		World.Remove("Menu");
+		Application.LoadLevel("Loading");
+		World.Frames(1);
+		Assert.NotNull(GameObject.Find("/Help"));
+		World.Remove("Menu", "Help");
 	}
 
 	// J02

@@ -197,7 +197,7 @@ public class MenuTests : IDisposable
 		Add<tk2dUIToggleButton>(content + "Settings/ToggleSound");
 		Add<tk2dUIToggleButton>(content + "Settings/ToggleMusic");
 		Texts(content + "Settings", "Language", "FacebookLogin/Earn", "FacebookLogout/Name");
-		Items(content + "Settings", "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
+		Items(content + "Settings", "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonHelp", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
 		Items(content + "Social", "ButtonZA", "ButtonGP", "ButtonFB", "ButtonReport", "ButtonSuggestion", "ButtonMail", "ButtonRate");
 		foreach (string stat in stats)
 			Texts(content + "Stats/" + stat, "Score");
@@ -721,21 +721,26 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J62_HelpPopupResetsItsPageAndCloses()
+	public void J62_SettingsHelpButtonShowsTheHelpPopupWhichResetsItsPageAndCloses()
 	{
 		World.Start();
+		Hud();
+		BuildSettings();
 		Transform page = World.Make("/Help/PopupHelp/Content/Help").transform;
 		Popup popup = Pop("/Help/PopupHelp", "ButtonClose");
 		Kept("Help");
 		AddInternal("/Help", "HelpUI");
 		World.Frames(1);
 
-		// Nothing in the game shows it (J62 is an orphan): the public call stands in.
+		SettingsUI.Popup.Show(false);
+		Shown(SettingsUI.Popup);
 		page.localPosition = new Vector3(0f, 3f, 0f);
-		popup.Show(false);
+		Click("/Settings/PopupSettings/Content/Settings/ButtonHelp");
 		Assert.Equal(new Vector3(0f, 0f, -1f), page.localPosition);
 		Shown(popup);
 		Click("/Help/PopupHelp/ButtonClose");
 		Hidden(popup);
+		SettingsUI.Popup.Hide();
+		Hidden(SettingsUI.Popup);
 	}
 }

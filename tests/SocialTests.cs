@@ -735,7 +735,7 @@ public class SocialTests
 		Add<tk2dUIToggleButtonGroup>(popup + "Tabs");
 		Add<tk2dUIToggleButton>(settings, "ToggleSound", "ToggleMusic");
 		Add<tk2dTextMesh>(settings, "Language", "FacebookLogin/Earn", "FacebookLogout/Name");
-		Add<tk2dUIItem>(settings, "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
+		Add<tk2dUIItem>(settings, "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonHelp", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
 		Add<tk2dUIItem>(popup + "Content/Social/", "ButtonZA", "ButtonGP", "ButtonFB", "ButtonReport", "ButtonSuggestion", "ButtonMail", "ButtonRate");
 		foreach (string stat in new[] { "Games", "Points", "Stars", "LevelsWon", "LevelsLost", "Matches", "HighestCombo", "HighestChain",
 			"PlayTime", "EnergySpent", "CoinsCollected", "CoinsSpent", "GemsCollected", "GemsSpent", "PowerUpsUsed", "Highscore" })
