@@ -73,7 +73,7 @@ public static class Host
 		config.configurationName = "config";
 		config.defaultConfigFile = Load("config.json");
 
-		Set(dalrilin.AddComponent<DalrilinLocale>(), "languageFiles", new TextAsset[] { Load("English.json") });
+		Set(dalrilin.AddComponent<DalrilinLocale>(), "languageFiles", new TextAsset[] { Load("English.json"), Load("Russian.json") });
 
 		DalrilinAudio audio = dalrilin.AddComponent<DalrilinAudio>();
 		audio.listMusic = Clips("Game", "Menu");

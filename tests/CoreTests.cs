@@ -238,16 +238,17 @@ public class CoreTests
 		label.SetActive(true);
 		Assert.Equal("Complete!", text.text);
 
-		// The host bundles one language, so the next one wraps round to it.
+		// The host bundles two languages, English and Russian: before the first comes the last.
+		text.text = "stale";
+		DalrilinLocale.LanguageID = DalrilinLocale.LanguageID - 1;
+		Assert.Equal(1, DalrilinLocale.LanguageID);
+		Assert.Equal("Выполнено!", text.text);
+
+		// A disabled text is no longer relocalized; after the last comes the first.
+		label.SetActive(false);
 		text.text = "stale";
 		DalrilinLocale.LanguageID = DalrilinLocale.LanguageID + 1;
 		Assert.Equal(0, DalrilinLocale.LanguageID);
-		Assert.Equal("Complete!", text.text);
-
-		// A disabled text is no longer relocalized.
-		label.SetActive(false);
-		text.text = "stale";
-		DalrilinLocale.LanguageID = DalrilinLocale.LanguageID - 1;
 		Assert.Equal("stale", text.text);
 		World.Remove("LocaleTest");
 	}

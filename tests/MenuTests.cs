@@ -116,6 +116,7 @@ public class MenuTests : IDisposable
 			hudHolders.SetValue(null, held);
 		}
 		ParseCloudSync.Instance.enabled = false;
+		DalrilinLocale.LanguageID = 0;
 		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debugBuild);
 		if (Application.loadedLevelName != "Loading")
 		{
@@ -591,12 +592,15 @@ public class MenuTests : IDisposable
 		Hud();
 		BuildSettings();
 		World.Frames(1);
+		string content = "/Settings/PopupSettings/Content/";
+		// A localized text; the popup is hidden, so its localizer wakes with the key set.
+		tk2dTextMesh label = Add<tk2dTextMesh>(content + "Settings/Label");
+		label.gameObject.AddComponent<tk2dTextMeshLocalizer>().key = "Reward:Coins";
 
 		// As the map menu's Settings button does.
 		SettingsUI.Popup.Show(false);
 		Assert.Equal("Settings", Logged().name);
 		Shown(SettingsUI.Popup);
-		string content = "/Settings/PopupSettings/Content/";
 		Assert.Equal("7", Get<tk2dTextMesh>(content + "Stats/Games/Score").text);
 		Assert.Equal("01:02:05", Get<tk2dTextMesh>(content + "Stats/PlayTime/Score").text);
 		Assert.NotNull(GameObject.Find(content + "Settings/FacebookLogin"));
@@ -612,9 +616,12 @@ public class MenuTests : IDisposable
 		music.IsOn = false;
 		Assert.False(DalrilinAudio.Music);
 		Assert.Equal("MusicOff", Logged().name);
-		// Only English is bundled, so the next language wraps round to it.
+		// The next language, the second table (Russian), relocalizes a text; the previous one goes back.
 		Click(content + "Settings/ButtonNextLanguage");
-		Assert.Equal(0, DalrilinLocale.LanguageID);
+		Assert.Equal(1, DalrilinLocale.LanguageID);
+		Assert.Equal("Монеты", label.text);
+		Click(content + "Settings/ButtonPreviousLanguage");
+		Assert.Equal("Coins", label.text);
 
 		Click("/Settings/PopupSettings/ButtonClose");
 		Hidden(SettingsUI.Popup);
