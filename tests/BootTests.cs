@@ -22,7 +22,7 @@ public class BootTests
 		tk2dUIProgressBar bar = World.Make("/Loading/LoadingBar").AddComponent<tk2dUIProgressBar>();
 		GameObject loading = GameObject.Find("/Loading");
 		loading.AddComponent<LoadingUI>();
-		uint user = DalrilinNet.UserID;
+		int answers = NetTests.Answers;
 		// A UI scene's root, which the Help scene brings, kept across level loads once loaded.
 		World.Make("/Help");
 
@@ -36,7 +36,7 @@ public class BootTests
 		Assert.True(loading == null);
 
 		// The connection made during loading is replayed: the device signs in.
-		NetTests.UntilThreads(() => DalrilinNet.IsAuthenticated && DalrilinNet.UserID != user);
+		NetTests.UntilThreads(() => DalrilinNet.IsAuthenticated && NetTests.Answers > answers);
 
 		// The menu turned cloud sync on; it starts off in the world the other tests share.
 		ParseCloudSync.Instance.enabled = false;

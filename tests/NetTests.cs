@@ -9,6 +9,15 @@ using Xunit;
 
 public class NetTests
 {
+	// The server's authentication answers the game has had: the server keeps a device's id, so the id
+	// shows no new answer.
+	internal static int Answers;
+
+	static NetTests()
+	{
+		UserREC.OnAuthenticateSuccess += (socket, user, name, type) => Answers++;
+	}
+
 	/// <summary>
 	/// Steps frames until the condition holds, giving other threads (the loopback server, the prefs
 	/// save) up to 30 s of real time: World.Until counts game time, which a busy machine outruns.
@@ -29,9 +38,9 @@ public class NetTests
 	{
 		World.Start();
 		UntilThreads(() => DalrilinNet.Socket.IsConnected);
-		uint before = DalrilinNet.UserID;
+		int before = Answers;
 		DalrilinNet.AuthenticateWithDevice();
-		UntilThreads(() => DalrilinNet.IsAuthenticated && DalrilinNet.UserID != before);
+		UntilThreads(() => DalrilinNet.IsAuthenticated && Answers > before);
 	}
 
 	/// <summary>
@@ -65,14 +74,18 @@ public class NetTests
 	{
 		Authenticate();
 		Assert.True(DalrilinNet.IsAuthenticated);
-		Assert.NotEqual(0u, DalrilinNet.UserID);
+		uint user = DalrilinNet.UserID;
+		Assert.NotEqual(0u, user);
 		Assert.Equal(AuthenticationType.Device, DalrilinNet.AuthenticationType);
 
-		// A lost connection signs out; the game reconnects by itself.
+		// A lost connection signs out; the game reconnects by itself. The server knows the device
+		// again, then asks for its device info, which the game sends.
 		DalrilinNet.Socket.Disconnect();
 		Assert.False(DalrilinNet.IsAuthenticated);
-		Authenticate();
+		string device = "[GameServer]: Device " + SystemInfo.deviceUniqueIdentifier + ": " + SystemInfo.deviceModel + ", ";
+		SocialTests.Logged(Authenticate, log => log.Contains(device));
 		Assert.True(DalrilinNet.IsAuthenticated);
+		Assert.Equal(user, DalrilinNet.UserID);
 	}
 
 	// J04

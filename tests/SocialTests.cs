@@ -602,13 +602,21 @@ public class SocialTests
 		GameObject.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
 	}
 
-	/// <summary>What Console.Out (the Debug.Log of the stand-ins) printed meanwhile.</summary>
-	static string Logged(Action action)
+	/// <summary>
+	/// What Console.Out (the Debug.Log of the stand-ins) printed meanwhile; with until, frames go on
+	/// until the print holds what it looks for (another thread may still print).
+	/// </summary>
+	internal static string Logged(Action action, Func<string, bool> until = null)
 	{
 		TextWriter console = Console.Out;
 		StringWriter log = new StringWriter();
-		Console.SetOut(TextWriter.Synchronized(log));
-		try { action(); }
+		TextWriter writer = TextWriter.Synchronized(log);
+		Console.SetOut(writer);
+		try
+		{
+			action();
+			if (until != null) NetTests.UntilThreads(() => { lock (writer) return until(log.ToString()); });
+		}
 		finally { Console.SetOut(console); }
 		return log.ToString();
 	}

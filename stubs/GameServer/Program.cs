@@ -1,5 +1,6 @@
 // Stand-in for the game's own server: a plain loopback TCP server that speaks the game's NetStream
-// frames and answers UserREC's authenticate, config, log-event and time requests.
+// frames, answers UserREC's authenticate, config, log-event and time requests, and asks an
+// authenticated game for its device info.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,8 @@ using System.Threading;
 public static class GameServer
 {
     private static string configFolder;
-    private static int lastUserID = 0;
+    // One user per (authentication type, the id the request carries).
+    private static readonly Dictionary<(AuthenticationType, string), uint> userIDs = new Dictionary<(AuthenticationType, string), uint>();
 
     private static readonly Dictionary<int, AuthenticationType> authenticateTypes = new Dictionary<int, AuthenticationType>
     {
@@ -62,8 +64,9 @@ public static class GameServer
                     network.ReadExactly(stream.Data, 4, size);
                     stream.Seek(0);
 
-                    NetStream reply = Answer(stream);
-                    if (reply != null) network.Write(reply.Data, 0, reply.Size + 4);
+                    NetStream[] replies = Answer(stream);
+                    if (replies != null)
+                        foreach (NetStream reply in replies) network.Write(reply.Data, 0, reply.Size + 4);
                 }
             }
             catch (IOException)
@@ -74,16 +77,30 @@ public static class GameServer
         Console.WriteLine("[GameServer]: Client disconnected.");
     }
 
-    private static NetStream Answer(NetStream stream)
+    private static NetStream[] Answer(NetStream stream)
     {
         int id;
         stream.Read(out id);
 
         if (authenticateTypes.ContainsKey(id))
         {
-            uint userID = (uint)Interlocked.Increment(ref lastUserID);
+            // Each request carries the version code, the platform and the device's id; all but the
+            // device's then carry the account's id.
+            int versionCode;
+            string platform, account;
+            stream.Read(out versionCode);
+            stream.Read(out platform);
+            stream.Read(out account);
+            if (id != UserREC.OnAuthenticateWithDevice.ID) stream.Read(out account);
+
+            uint userID;
+            lock (userIDs)
+            {
+                if (!userIDs.TryGetValue((authenticateTypes[id], account), out userID))
+                    userIDs[(authenticateTypes[id], account)] = userID = (uint)userIDs.Count + 1;
+            }
             Console.WriteLine("[GameServer]: Authenticated user " + userID + " (" + authenticateTypes[id] + ").");
-            return UserREC.OnAuthenticateSuccess.Call(userID, "Player " + userID, authenticateTypes[id]);
+            return new[] { UserREC.OnAuthenticateSuccess.Call(userID, "Player " + userID, authenticateTypes[id]), UserREC.OnRequestDeviceInfo.Call() };
         }
 
         if (id == UserREC.OnRequestConfig.ID)
@@ -100,7 +117,7 @@ public static class GameServer
             if (modified <= time) return null;
 
             Console.WriteLine("[GameServer]: Sending config " + name + ".");
-            return UserREC.OnReplyConfig.Call(name, File.ReadAllText(path), modified);
+            return new[] { UserREC.OnReplyConfig.Call(name, File.ReadAllText(path), modified) };
         }
 
         if (id == UserREC.OnLogEvent.ID)
@@ -115,11 +132,18 @@ public static class GameServer
             List<string> pairs = new List<string>();
             foreach (KeyValuePair<string, string> pair in arguments) pairs.Add(pair.Key + "=" + pair.Value);
             Console.WriteLine("[GameServer]: Event " + name + " at " + timestamp + " {" + string.Join(", ", pairs) + "}.");
-            return UserREC.OnLogEventSuccess.Call();
+            return new[] { UserREC.OnLogEventSuccess.Call() };
+        }
+
+        if (id == UserREC.OnReplyDeviceInfo.ID)
+        {
+            DeviceInfo info;
+            stream.Read(out info);
+            Console.WriteLine("[GameServer]: Device " + info.deviceUniqueIdentifier + ": " + info.deviceModel + ", " + info.operatingSystem + ".");
         }
 
         if (id == UserREC.OnRequestTime.ID)
-            return UserREC.OnReplyTime.Call((uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            return new[] { UserREC.OnReplyTime.Call((uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds()) };
 
         return null;
     }
