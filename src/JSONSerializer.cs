@@ -6,9 +6,10 @@ using System.Reflection;
 
 /// <summary>
 /// Maps the public instance fields of classes and structs to JSON members and back; field names
-/// are the saved format. Arrays and lists become JSON arrays, string-keyed dictionaries JSON
-/// objects, enums their names. A value whose declared type is an interface or abstract class is
-/// written with a "$type" member naming its class, e.g. {"$type":"ScoreCondition","amount":1000}.
+/// are the saved format. Lists become JSON arrays, string-keyed dictionaries JSON objects. Serialize
+/// writes what the prefs fields hold; Deserialize also reads the configs' arrays, enums, and values
+/// whose declared type is an interface or abstract class, which name their class in a "$type"
+/// member, e.g. {"$type":"ScoreCondition","amount":1000}.
 /// </summary>
 public class JSONSerializer
 {
@@ -16,9 +17,6 @@ public class JSONSerializer
     {
         if (obj == null || obj is string || obj is bool)
             return new JSON(obj);
-
-        if (obj is Enum)
-            return new JSON(obj.ToString());
 
         if (type.IsPrimitive)
             return new JSON(Convert.ToDouble(obj, CultureInfo.InvariantCulture));
@@ -35,7 +33,7 @@ public class JSONSerializer
 
         if (obj is IList)
         {
-            Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+            Type elementType = type.GetGenericArguments()[0];
             List<JSON> items = new List<JSON>();
             foreach (object item in (IList)obj)
                 items.Add(Serialize(item, elementType));
@@ -44,9 +42,6 @@ public class JSONSerializer
         }
 
         Dictionary<string, JSON> members = new Dictionary<string, JSON>();
-        if (type.IsInterface || type.IsAbstract)
-            members["$type"] = new JSON(obj.GetType().FullName);
-
         foreach (FieldInfo field in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             members[field.Name] = Serialize(field.GetValue(obj), field.FieldType);
 

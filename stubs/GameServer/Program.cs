@@ -1,6 +1,6 @@
 // Stand-in for the game's own server: a plain loopback TCP server that speaks the game's NetStream
-// frames, answers UserREC's authenticate, config, log-event and time requests, and asks an
-// authenticated game for its device info.
+// frames, answers UserREC's authenticate, config and log-event requests, and asks an authenticated
+// game for its device info.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -141,9 +141,6 @@ public static class GameServer
             stream.Read(out info);
             Console.WriteLine("[GameServer]: Device " + info.deviceUniqueIdentifier + ": " + info.deviceModel + ", " + info.operatingSystem + ".");
         }
-
-        if (id == UserREC.OnRequestTime.ID)
-            return new[] { UserREC.OnReplyTime.Call((uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds()) };
 
         return null;
     }

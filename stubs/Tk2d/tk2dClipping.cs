@@ -6,12 +6,6 @@ public class tk2dClipping : MonoBehaviour
 {
 	readonly HashSet<GameObject> clipped = new HashSet<GameObject>();
 
-	/// <summary>The objects added with AddAll and not yet removed.</summary>
-	public ICollection<GameObject> Clipped
-	{
-		get { return clipped; }
-	}
-
 	public void AddAll(GameObject target)
 	{
 		clipped.Add(target);

@@ -57,12 +57,5 @@ namespace UnityEngine
 		{
 			quitRequested = true;
 		}
-
-		internal static void Reset()
-		{
-			dataPath = null;
-			loadedLevelName = "";
-			quitRequested = false;
-		}
 	}
 }

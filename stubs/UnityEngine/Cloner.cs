@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -19,15 +18,7 @@ namespace UnityEngine
 		public static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject source = original as GameObject;
-			if (source == null && original is Component) source = ((Component)original).gameObject;
-			if (source == null)
-			{
-				Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-				Dictionary<Object, Object> none = new Dictionary<Object, Object>();
-				CopyFields(original, copy, original.GetType(), none, true);
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			if (source == null) source = ((Component)original).gameObject;
 
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject root = CopyObjects(source, map);
@@ -45,7 +36,7 @@ namespace UnityEngine
 					continue;
 				}
 				if (from is Behaviour) ((Behaviour)to).isEnabled = ((Behaviour)from).isEnabled;
-				CopyFields(from, to, from.GetType(), map, false);
+				CopyFields(from, to, from.GetType(), map);
 			}
 			root.name = source.name + "(Clone)";
 			root.transform.localPosition = position ?? source.transform.position;
@@ -80,11 +71,11 @@ namespace UnityEngine
 		/// types copy their serialized fields. Stand-in types (this assembly: the engine's and the vendors'
 		/// components, whose real versions serialize their state) copy all fields except delegates.
 		/// </summary>
-		private static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map, bool all)
+		private static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map)
 		{
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 			{
-				bool standIn = all || t.Assembly == typeof(Object).Assembly;
+				bool standIn = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (standIn ? typeof(Delegate).IsAssignableFrom(f.FieldType) : !IsSerialized(f)) continue;

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	/// <summary>Log goes to standard output, warnings and errors to standard error.</summary>
+	/// <summary>Log goes to standard output, errors to standard error.</summary>
 	public static class Debug
 	{
 		/// <summary>Env var UNITY_DEBUG_BUILD == "1".</summary>
@@ -15,11 +15,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.Out.WriteLine(message);
-		}
-
-		public static void LogWarning(object message)
-		{
-			Console.Error.WriteLine("Warning: " + message);
 		}
 
 		public static void LogError(object message)

@@ -44,14 +44,5 @@ namespace UnityEngine
 		{
 			lock (pending) down.Clear();
 		}
-
-		internal static void Reset()
-		{
-			lock (pending)
-			{
-				pending.Clear();
-				down.Clear();
-			}
-		}
 	}
 }

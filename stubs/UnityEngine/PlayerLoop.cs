@@ -159,27 +159,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>
-		/// Test hook: destroys every object now (OnDisable/OnDestroy are sent), drops pending destroys, loads
-		/// and callbacks, and resets Time, Input, Application (quit flag, level name, data path) and Social.
-		/// </summary>
-		public static void Reset()
-		{
-			foreach (GameObject go in objects.ToArray())
-			{
-				if (go.transform.parent == null) DestroyNow(go);
-			}
-			objects.Clear();
-			destroys.Clear();
-			loads.Clear();
-			lock (deferLock) deferred = new List<Action>();
-			Time.time = 0f;
-			Time.deltaTime = 0f;
-			Input.Reset();
-			Application.Reset();
-			Social.Reset();
-		}
-
 		internal static void Register(GameObject go)
 		{
 			objects.Add(go);

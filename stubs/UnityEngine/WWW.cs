@@ -34,11 +34,6 @@ namespace UnityEngine
 			get { return failure; }
 		}
 
-		public byte[] bytes
-		{
-			get { return data; }
-		}
-
 		public string text
 		{
 			get { return Encoding.UTF8.GetString(data); }
