@@ -116,6 +116,7 @@ public class MenuTests : IDisposable
 			hudHolders.SetValue(null, held);
 		}
 		ParseCloudSync.Instance.enabled = false;
+		DalrilinLocale.LanguageID = 0;
 		Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", debugBuild);
 		if (Application.loadedLevelName != "Loading")
 		{
@@ -197,7 +198,7 @@ public class MenuTests : IDisposable
 		Add<tk2dUIToggleButton>(content + "Settings/ToggleSound");
 		Add<tk2dUIToggleButton>(content + "Settings/ToggleMusic");
 		Texts(content + "Settings", "Language", "FacebookLogin/Earn", "FacebookLogout/Name");
-		Items(content + "Settings", "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
+		Items(content + "Settings", "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonHelp", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
 		Items(content + "Social", "ButtonZA", "ButtonGP", "ButtonFB", "ButtonReport", "ButtonSuggestion", "ButtonMail", "ButtonRate");
 		foreach (string stat in stats)
 			Texts(content + "Stats/" + stat, "Score");
@@ -591,12 +592,15 @@ public class MenuTests : IDisposable
 		Hud();
 		BuildSettings();
 		World.Frames(1);
+		string content = "/Settings/PopupSettings/Content/";
+		// A localized text; the popup is hidden, so its localizer wakes with the key set.
+		tk2dTextMesh label = Add<tk2dTextMesh>(content + "Settings/Label");
+		label.gameObject.AddComponent<tk2dTextMeshLocalizer>().key = "Reward:Coins";
 
 		// As the map menu's Settings button does.
 		SettingsUI.Popup.Show(false);
 		Assert.Equal("Settings", Logged().name);
 		Shown(SettingsUI.Popup);
-		string content = "/Settings/PopupSettings/Content/";
 		Assert.Equal("7", Get<tk2dTextMesh>(content + "Stats/Games/Score").text);
 		Assert.Equal("01:02:05", Get<tk2dTextMesh>(content + "Stats/PlayTime/Score").text);
 		Assert.NotNull(GameObject.Find(content + "Settings/FacebookLogin"));
@@ -612,9 +616,12 @@ public class MenuTests : IDisposable
 		music.IsOn = false;
 		Assert.False(DalrilinAudio.Music);
 		Assert.Equal("MusicOff", Logged().name);
-		// Only English is bundled, so the next language wraps round to it.
+		// The next language, the second table (Russian), relocalizes a text; the previous one goes back.
 		Click(content + "Settings/ButtonNextLanguage");
-		Assert.Equal(0, DalrilinLocale.LanguageID);
+		Assert.Equal(1, DalrilinLocale.LanguageID);
+		Assert.Equal("Монеты", label.text);
+		Click(content + "Settings/ButtonPreviousLanguage");
+		Assert.Equal("Coins", label.text);
 
 		Click("/Settings/PopupSettings/ButtonClose");
 		Hidden(SettingsUI.Popup);
@@ -721,21 +728,26 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J62_HelpPopupResetsItsPageAndCloses()
+	public void J62_SettingsHelpButtonShowsTheHelpPopupWhichResetsItsPageAndCloses()
 	{
 		World.Start();
+		Hud();
+		BuildSettings();
 		Transform page = World.Make("/Help/PopupHelp/Content/Help").transform;
 		Popup popup = Pop("/Help/PopupHelp", "ButtonClose");
 		Kept("Help");
 		AddInternal("/Help", "HelpUI");
 		World.Frames(1);
 
-		// Nothing in the game shows it (J62 is an orphan): the public call stands in.
+		SettingsUI.Popup.Show(false);
+		Shown(SettingsUI.Popup);
 		page.localPosition = new Vector3(0f, 3f, 0f);
-		popup.Show(false);
+		Click("/Settings/PopupSettings/Content/Settings/ButtonHelp");
 		Assert.Equal(new Vector3(0f, 0f, -1f), page.localPosition);
 		Shown(popup);
 		Click("/Help/PopupHelp/ButtonClose");
 		Hidden(popup);
+		SettingsUI.Popup.Hide();
+		Hidden(SettingsUI.Popup);
 	}
 }

@@ -602,13 +602,21 @@ public class SocialTests
 		GameObject.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
 	}
 
-	/// <summary>What Console.Out (the Debug.Log of the stand-ins) printed meanwhile.</summary>
-	static string Logged(Action action)
+	/// <summary>
+	/// What Console.Out (the Debug.Log of the stand-ins) printed meanwhile; with until, frames go on
+	/// until the print holds what it looks for (another thread may still print).
+	/// </summary>
+	internal static string Logged(Action action, Func<string, bool> until = null)
 	{
 		TextWriter console = Console.Out;
 		StringWriter log = new StringWriter();
-		Console.SetOut(TextWriter.Synchronized(log));
-		try { action(); }
+		TextWriter writer = TextWriter.Synchronized(log);
+		Console.SetOut(writer);
+		try
+		{
+			action();
+			if (until != null) NetTests.UntilThreads(() => { lock (writer) return until(log.ToString()); });
+		}
 		finally { Console.SetOut(console); }
 		return log.ToString();
 	}
@@ -735,7 +743,7 @@ public class SocialTests
 		Add<tk2dUIToggleButtonGroup>(popup + "Tabs");
 		Add<tk2dUIToggleButton>(settings, "ToggleSound", "ToggleMusic");
 		Add<tk2dTextMesh>(settings, "Language", "FacebookLogin/Earn", "FacebookLogout/Name");
-		Add<tk2dUIItem>(settings, "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
+		Add<tk2dUIItem>(settings, "ButtonNextLanguage", "ButtonPreviousLanguage", "ButtonHelp", "ButtonRestore", "FacebookLogin/ButtonLogin", "FacebookLogout/ButtonLogout");
 		Add<tk2dUIItem>(popup + "Content/Social/", "ButtonZA", "ButtonGP", "ButtonFB", "ButtonReport", "ButtonSuggestion", "ButtonMail", "ButtonRate");
 		foreach (string stat in new[] { "Games", "Points", "Stars", "LevelsWon", "LevelsLost", "Matches", "HighestCombo", "HighestChain",
 			"PlayTime", "EnergySpent", "CoinsCollected", "CoinsSpent", "GemsCollected", "GemsSpent", "PowerUpsUsed", "Highscore" })

@@ -80,16 +80,5 @@ namespace UnityEngine
 				released = false;
 			}
 		}
-
-		internal static void Reset()
-		{
-			lock (pending)
-			{
-				pending.Clear();
-				down.Clear();
-				pendingPosition = position = Vector3.zero;
-				pendingHeld = held = pressed = released = false;
-			}
-		}
 	}
 }
