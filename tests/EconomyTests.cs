@@ -258,29 +258,40 @@ public class EconomyTests : IDisposable
 		Assert.True(buy.enabled);
 	}
 
-	// J18
+	// J18: a priced sku shows its price; a purchase paid while the store was away is credited, and
+	// consumed, at the next restore.
 	[Fact]
 	public void BillingFetchesPricesAndRestoresOwnedPurchases()
 	{
 		// Billing answers "supported" to the init at start, and the store then queries the inventory.
 		World.Until(() => DalrilinStore.CanPurchase);
 		World.Frames(3);
+		DalrilinStore store = GameObject.Find("/Dalrilin").GetComponent<DalrilinStore>();
 		List<string> succeeded = new List<string>();
 		Callback<string, int> success = (name, count) => succeeded.Add(name);
 		DalrilinStore.OnPurchaseSuccess += success;
+		GoogleIAB.TestSetPrice("gems_2", 990000, "USD");
+		GoogleIAB.TestSetPaying(true);
 		try
 		{
-			// The billing answers the inventory query: a price for gems_2 and an owned gems_3.
-			AnswerInventory(990000, "USD", "gems_3");
+			store.enabled = false;
+			DalrilinStore.Purchase("Bag of Gems");
+			World.Frames(3);
+			store.enabled = true;
+			DalrilinStore.Restore();
+			World.Frames(3);
 			Assert.Contains("0.99", DalrilinStore.Prices[1]);
 			Assert.Equal(new[] { "Bag of Gems" }, succeeded);
+			DalrilinStore.Restore();
+			World.Frames(3);
+			Assert.Single(succeeded);
 		}
 		finally
 		{
 			DalrilinStore.OnPurchaseSuccess -= success;
-			AnswerInventory(0, "XXX", null);
+			GoogleIAB.TestSetPaying(false);
+			store.enabled = true;
 		}
-		Assert.Equal("0.00", DalrilinStore.Prices[1]);
 	}
 
 	// J19
@@ -619,20 +630,6 @@ public class EconomyTests : IDisposable
 		StorePrefs.IsCharacterUnlocked = new SmartList<bool>();
 		StorePrefs.IsCharacterUnlocked[0] = true;
 		StorePrefs.CharacterID = 0;
-	}
-
-	/// <summary>
-	/// The billing's answer to an inventory query: one price for gems_2 and, unless null, an owned sku.
-	/// </summary>
-	static void AnswerInventory(long micros, string currency, string owned)
-	{
-		List<GooglePurchase> purchases = new List<GooglePurchase>();
-		if (owned != null)
-			purchases.Add(new GooglePurchase { productId = owned });
-		List<GoogleSkuInfo> skus = new List<GoogleSkuInfo> {
-			new GoogleSkuInfo { productId = "gems_2", priceAmountMicros = micros, priceCurrencyCode = currency } };
-		typeof(GoogleIABManager).GetMethod("RaiseQueryInventorySucceeded", BindingFlags.Static | BindingFlags.NonPublic)
-			.Invoke(null, new object[] { purchases, skus });
 	}
 
 	/// <summary>

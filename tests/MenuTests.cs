@@ -135,9 +135,10 @@ public class MenuTests : IDisposable
 		hudHolders.SetValue(null, 0);
 	}
 
-	static void BuildMap(int buttons)
+	internal static void BuildMap(int buttons)
 	{
-		World.Make("/LevelSelect/Prototypes/AvatarFrame");
+		Add<tk2dSpriteFromTexture>("/LevelSelect/Prototypes/AvatarFrame/Avatar");
+		Add<AvatarView>("/LevelSelect/Prototypes/AvatarFrame/Avatar");
 		Add<tk2dUIDragExItem>("/LevelSelect/Map");
 		for (int i = 0; i < buttons; i++)
 		{
@@ -170,7 +171,7 @@ public class MenuTests : IDisposable
 	}
 
 	/// <summary>The map's Start also runs the unlock queue and the rate prompt; both are kept quiet.</summary>
-	static void QuietMapStart()
+	internal static void QuietMapStart()
 	{
 		FB.TestSignOut();
 		while (Unlock.HasUnlocked)

@@ -221,10 +221,9 @@ public class SocialTests
 		}
 	}
 
-	// J47: offline the Graph name call fails, so even a good Facebook login ends logged out with
-	// OnFacebookLoginFail; success comes only from a login the SDK kept (FB.Init at start).
+	// J47: logged out, the sign-in fails; signed in, the Graph name call names the player.
 	[Fact]
-	public void FacebookSignInFailsOfflineAndAKeptLoginSucceeds()
+	public void FacebookSignInSavesTheIdAndTheNameGraphAnswers()
 	{
 		World.Start();
 		FB.TestSignOut();
@@ -246,17 +245,13 @@ public class SocialTests
 			Click("/Social/PopupFail/ButtonOK");
 			World.Until(() => !SocialUI.PopupFail.IsMoving);
 
-			FB.TestSignIn("u47", "token47");
+			FB.TestSignIn("u47", "token47", "Player 47");
 			DalrilinSocial.LoginWithFacebook();
-			World.Until(() => errors.Count == 2, 300);
-			Assert.StartsWith("WWW error:", errors[1]);
-			Assert.False(FB.IsLoggedIn);
-			Assert.Equal(string.Empty, DalrilinSocialPrefs.Id);
-			Assert.True(SocialUI.PopupFail.IsVisible);
-
-			FB.Login("email,user_friends", r => { });
-			FacebookRestored();
-			Assert.True(SocialUI.PopupSuccess.IsVisible);
+			World.Until(() => SocialUI.PopupSuccess.IsVisible);
+			Assert.True(FB.IsLoggedIn);
+			Assert.Equal("u47", DalrilinSocialPrefs.Id);
+			Assert.Equal("Player 47", DalrilinSocialPrefs.Name);
+			Assert.Single(errors);
 		}
 		finally
 		{
@@ -342,24 +337,54 @@ public class SocialTests
 		}
 	}
 
-	// J50: the Parse stand-in answers no friends, so the test puts the friends data where
-	// ParseCloudSync keeps what GetFriendsData answered.
+	// J50 and the map's friends: the records friends pushed put each friend's avatar on the map at
+	// the friend's level and the friends scored on the level into the list.
 	[Fact]
-	public void TheFriendsListShowsScoredFriendsAndThePlayerByScore()
+	public void FriendsRecordsShowOnTheMapAndTheScoredOnesInTheListByScore()
 	{
 		World.Start();
+		MenuTests.QuietMapStart();
+		bool enabled = ParseCloudSync.Instance.enabled;
+		int level = GamePrefs.Level, last = GamePrefs.LevelLast;
+		SmartList<int> scores = GamePrefs.Scores;
+		object semaphore = HudSemaphore.GetValue(null);
 		SignInFacebook("me50");
-		DalrilinSocialPrefs.Name = "Player 50";
-		SocialUI.Level = 3;
-		GamePrefs.Scores[3] = 1500;
-		MessagesPrefs.RequestTimes = new SmartDictionary<string, int>();
-		MessagesPrefs.RequestTimes["f3"] = DateTimeExt.Timestamp;
-		CurrencyPrefs.HasRewardedForFacebook = false;
-		FriendsData("[{\"id\":\"f1\",\"name\":\"Ann\",\"scores\":[0,0,0,2000]},{\"id\":\"f2\",\"name\":\"Bob\",\"scores\":[9,9,9,0]}," +
-			"{\"id\":\"f3\",\"name\":\"Cid\",\"scores\":[0,0,0,1000]}]");
-		BuildSocial();
+		FB.TestAddFriends("Ann", "Bob", "Cid");
 		try
 		{
+			// Each friend pushes its own scores from this device, then the player fetches them.
+			string[] friends = { "Ann", "Bob", "Cid" };
+			int[][] pushed = { new[] { 0, 0, 0, 2000 }, new[] { 9, 9 }, new[] { 0, 0, 0, 1000 } };
+			for (int i = 0; i < 3; i++)
+			{
+				GamePrefs.Scores = new SmartList<int>();
+				GamePrefs.Scores.AddRange(pushed[i]);
+				ConnectCloud(friends[i]);
+				ParseCloudSync.Push();
+			}
+			GamePrefs.Scores = new SmartList<int> { 0, 0, 0, 1500 };
+			GamePrefs.Level = GamePrefs.LevelLast = 0;
+			ConnectCloud("me50");
+			DalrilinSocialPrefs.Name = "Player 50";
+			FetchFriendsData();
+
+			SocialUI.Level = 3;
+			MessagesPrefs.RequestTimes = new SmartDictionary<string, int>();
+			MessagesPrefs.RequestTimes["Cid"] = DateTimeExt.Timestamp;
+			CurrencyPrefs.HasRewardedForFacebook = false;
+			BuildHud();
+			MenuTests.BuildMap(4);
+			BuildSocial();
+			Transform map = GameObject.Find("/LevelSelect/Map").transform;
+			List<string> avatars = new List<string>();
+			for (int i = 0; i < map.childCount; i++)
+			{
+				GameObject avatar = map.GetChild(i).gameObject.FindChild("Avatar");
+				if (avatar != null)
+					avatars.Add(avatar.GetComponent<AvatarView>().UserID + "@" + Math.Round(map.GetChild(i).localPosition.x));
+			}
+			Assert.Equal(new[] { "me50@0", "Ann@3", "Bob@1", "Cid@3" }, avatars);
+
 			SocialUI.PopupFacebook.Show(true);
 			Transform players = GameObject.Find("/Social/PopupFacebook/Offset/Connected/Players").transform;
 			Assert.Equal(3, players.childCount);
@@ -386,8 +411,12 @@ public class SocialTests
 		finally
 		{
 			FB.TestSignOut();
-			FriendsData("[]");
-			World.Remove("Social");
+			ParseCloudSync.Instance.enabled = enabled;
+			GamePrefs.Scores = scores;
+			GamePrefs.Level = level;
+			GamePrefs.LevelLast = last;
+			World.Remove("Social", "LevelSelect", "CurrencyHUD");
+			HudSemaphore.SetValue(null, semaphore);
 		}
 	}
 
@@ -412,22 +441,26 @@ public class SocialTests
 		}
 	}
 
-	// J52: the Graph inbox can't be fetched offline, so the test puts the requests where
-	// Messages keeps the fetched ones.
+	// J52: a friend's ask, sent through the request dialog, and another's gift come into the Graph
+	// inbox; Send answers the ask into the friend's inbox, and accepted requests leave the inbox.
 	[Fact]
 	public void AskingStampsTheFriendAndInboxRowsSendOrTakeEnergy()
 	{
 		World.Start();
 		SignInFacebook("u52");
+		FB.TestAddFriends("Dee", "Eve");
 		MessagesPrefs.RequestTimes = new SmartDictionary<string, int>();
-		Messages.AskForEnergy(new[] { "f9" });
-		Assert.InRange(MessagesPrefs.RequestTimes["f9"], DateTimeExt.Timestamp - 5, DateTimeExt.Timestamp);
+		SignInFacebook("Dee");
+		Messages.AskForEnergy();
+		Assert.InRange(MessagesPrefs.RequestTimes["u52"], DateTimeExt.Timestamp - 5, DateTimeExt.Timestamp);
+		SignInFacebook("Eve");
+		Messages.SendEnergy(new[] { "u52" });
 
+		SignInFacebook("u52");
 		CurrencyPrefs.EnergyDisabled = false;
 		CurrencyPrefs.EnergyTime = DateTimeExt.Timestamp;
 		Currency.Energy = 2;
-		Inbox(new RequestData { ID = "r1", FromUserID = "f1", FromName = "Ann", Data = "askfor" },
-			new RequestData { ID = "r2", FromUserID = "f2", FromName = "Bob", Data = "send" });
+		FetchInbox();
 		BuildMessages();
 		try
 		{
@@ -435,23 +468,29 @@ public class SocialTests
 			Transform list = GameObject.Find("/Messages/PopupMessages/ListMessages").transform;
 			Assert.Equal(2, list.childCount);
 			GameObject ask = list.GetChild(0).gameObject, gift = list.GetChild(1).gameObject;
-			Assert.Equal("Ann", ask.FindChild("Name").GetComponent<tk2dTextMesh>().text);
+			Assert.Equal("Dee", ask.FindChild("Name").GetComponent<tk2dTextMesh>().text);
 			Assert.Equal(DalrilinLocale.Get("Messages:Request:Send:Button"), ask.FindChild("Button/Label").GetComponent<tk2dTextMesh>().text);
 			Assert.Equal(DalrilinLocale.Get("Messages:Request:Send:Description"), ask.FindChild("Description").GetComponent<tk2dTextMesh>().text);
 			Assert.Equal(DalrilinLocale.Get("Messages:Request:Receive:Button"), gift.FindChild("Button/Label").GetComponent<tk2dTextMesh>().text);
 
 			ask.FindChild("Button").GetComponent<tk2dUIItem>().SimulateClick();
 			Assert.Equal(2, Currency.Energy);
-			Assert.Equal(new[] { "r2" }, ListIds());
+			Assert.Equal(new[] { "Eve:send" }, Inbox());
 			gift.FindChild("Button").GetComponent<tk2dUIItem>().SimulateClick();
 			Assert.Equal(3, Currency.Energy);
 			Assert.Empty(Messages.RequestsData);
 			World.Until(() => list.childCount == 0);
+
+			FetchInbox();
+			Assert.Empty(Messages.RequestsData);
+			SignInFacebook("Dee");
+			FetchInbox();
+			Assert.Equal(new[] { "u52:send" }, Inbox());
+			Messages.DeleteRequest(Messages.RequestsData[0].ID);
 		}
 		finally
 		{
 			FB.TestSignOut();
-			Inbox();
 			World.Remove("Messages");
 		}
 	}
@@ -613,11 +652,15 @@ public class SocialTests
 		return log.ToString();
 	}
 
-	/// <summary>Logged in to the Facebook stand-in, as a login the SDK kept from an earlier run.</summary>
+	/// <summary>
+	/// Logged in to the Facebook stand-in as this account (its name the id), as a login the SDK and
+	/// the prefs kept from an earlier run.
+	/// </summary>
 	static void SignInFacebook(string user)
 	{
-		FB.TestSignIn(user, "token-" + user);
+		FB.TestSignIn(user, "token-" + user, user);
 		FB.Login("email,user_friends", r => { });
+		DalrilinSocialPrefs.Id = user;
 	}
 
 	/// <summary>
@@ -648,24 +691,34 @@ public class SocialTests
 		World.Until(() => ParseUser.CurrentUser != before);
 	}
 
-	static void FriendsData(string json)
+	/// <summary>ParseCloudSync's friends data fetched anew, once a fetch in the last 60 s is waited out.</summary>
+	static void FetchFriendsData()
 	{
-		typeof(ParseCloudSync).GetField("friendsData", Hidden).SetValue(ParseCloudSync.Instance, json);
+		bool refreshed = false;
+		Callback onRefreshed = () => refreshed = true;
+		ParseCloudSync.OnFriendsDataRefreshed += onRefreshed;
+		World.Until(() => { ParseCloudSync.RequestFriendsData(); return refreshed; }, 70);
+		ParseCloudSync.OnFriendsDataRefreshed -= onRefreshed;
 	}
 
-	static void Inbox(params RequestData[] requests)
+	/// <summary>Messages' requests fetched from Graph for the user logged in.</summary>
+	static void FetchInbox()
 	{
-		List<RequestData> list = (List<RequestData>)typeof(Messages).GetField("requestDatas", Hidden).GetValue(Messages.Instance);
-		list.Clear();
-		list.AddRange(requests);
+		bool changed = false;
+		Callback onChanged = () => changed = true;
+		Messages.OnRequestsDataChanged += onChanged;
+		Messages.GetRequests();
+		World.Until(() => changed);
+		Messages.OnRequestsDataChanged -= onChanged;
 	}
 
-	static string[] ListIds()
+	/// <summary>Messages' requests as "sender:data".</summary>
+	static string[] Inbox()
 	{
-		List<string> ids = new List<string>();
+		List<string> requests = new List<string>();
 		foreach (RequestData request in Messages.RequestsData)
-			ids.Add(request.ID);
-		return ids.ToArray();
+			requests.Add(request.FromName + ":" + request.Data);
+		return requests.ToArray();
 	}
 
 	/// <summary>The bundled ad config (enabled), served again so other tests' configs don't count.</summary>

@@ -6,11 +6,11 @@ using UnityEngine;
 
 public class GoogleIABManager : MonoBehaviour
 {
-#pragma warning disable 67 // never raised: billing is always supported and queries and consumes never fail
+#pragma warning disable 67 // never raised: billing is always supported and queries never fail
 	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<string> queryInventoryFailedEvent;
-	public static event Action<string> consumePurchaseFailedEvent;
 #pragma warning restore 67
+	public static event Action<string> consumePurchaseFailedEvent;
 	public static event Action billingSupportedEvent;
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string> purchaseFailedEvent;
@@ -68,5 +68,10 @@ public class GoogleIABManager : MonoBehaviour
 	internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase)
 	{
 		if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
+	}
+
+	internal static void RaiseConsumePurchaseFailed(string error)
+	{
+		if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error);
 	}
 }

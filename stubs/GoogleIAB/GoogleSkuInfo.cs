@@ -1,4 +1,4 @@
-// Stand-in for the Google billing plugin (GoogleSkuInfo): a product's price. The stand-in sends none.
+// Stand-in for the Google billing plugin (GoogleSkuInfo): a product's price, as a test set it.
 public class GoogleSkuInfo
 {
 	public string productId { get; set; }

@@ -33,13 +33,15 @@ namespace Parse
 			return Task.CompletedTask;
 		}
 
-		internal void Fetch()
+		/// <summary>False when nothing is stored under ObjectId.</summary>
+		internal bool Fetch()
 		{
 			lock (stored)
 			{
 				Dictionary<string, object> copy;
 				if (stored.TryGetValue(ObjectId, out copy))
 					data = new Dictionary<string, object>(copy);
+				return copy != null;
 			}
 		}
 

@@ -8,6 +8,7 @@ namespace UnityEngine
 	/// <summary>
 	/// A real HTTP GET through HttpClient, started by the constructor; the result arrives on a thread-pool
 	/// thread and isDone turns true. error is null on success, else the status line or the exception message.
+	/// The Facebook stand-in answers graph.facebook.com at once instead of the network.
 	/// </summary>
 	public class WWW
 	{
@@ -21,7 +22,14 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			Fetch();
+			Uri uri;
+			if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Host == "graph.facebook.com")
+			{
+				data = Encoding.UTF8.GetBytes(FB.Graph(uri, out failure));
+				done = true;
+			}
+			else
+				Fetch();
 		}
 
 		public bool isDone
