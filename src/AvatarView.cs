@@ -44,7 +44,7 @@ public class AvatarView : MonoBehaviour
 					www = new WWW(url);
 					cacheDownloading[userID] = www;
 				}
-				Coroutine.Create(this, CoroutineDownloadAvatar(www));
+				Coroutine.Create(this, CoroutineDownloadAvatar(userID, www));
 			}
 		}
 	}
@@ -54,17 +54,24 @@ public class AvatarView : MonoBehaviour
 		spriteFromTexture = GetComponent<tk2dSpriteFromTexture>();
 	}
 
-	private IEnumerator CoroutineDownloadAvatar(WWW www)
+	/// <summary>
+	/// id is the user the download is for; the picture is shown only while the view still shows
+	/// that user.
+	/// </summary>
+	private IEnumerator CoroutineDownloadAvatar(string id, WWW www)
 	{
 		yield return www;
-		UseTexture(www.texture);
+		if(id == userID)
+		{
+			UseTexture(www.texture);
+		}
 		// Guarded because every view waiting on the same request reaches this point, and a second
 		// Add would throw.
-		if(!cache.ContainsKey(userID))
+		if(!cache.ContainsKey(id))
 		{
-			cache.Add(userID, www.texture);
+			cache.Add(id, www.texture);
 		}
-		cacheDownloading.Remove(userID);
+		cacheDownloading.Remove(id);
 	}
 
 	private void UseTexture(Texture texture)

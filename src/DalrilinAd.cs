@@ -218,11 +218,13 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 		this.path = Application.persistentDataPath + "/adConfig.bin";
 
 		// A missing file or a failed hash check falls back to the bundled config, which is then
-		// written out so the next launch can load it.
+		// written out so the next launch can load it. The stored time is cleared with it, so the
+		// server sends its config again.
 		if (!this.TryLoadAndParse())
 		{
 			this.Parse(this.defaultConfigurationFile.text);
 			this.Save(this.defaultConfigurationFile.text);
+			DalrilinAdPrefs.TimeModified = 0;
 		}
 	}
 
@@ -336,8 +338,11 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 			return;
 		}
 
-		// Parsed before saving, so the in-memory config and the file hold the same text.
-		this.Parse(text);
+		// Parsed before saving, so the in-memory config and the file hold the same text; text that
+		// does not parse is neither saved nor dated.
+		if (!this.Parse(text)) {
+			return;
+		}
 		this.Save(text);
 
 		DalrilinAdPrefs.TimeModified = timeModified;
@@ -380,8 +385,16 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 		{
 			using (BinaryReader binaryReader = new BinaryReader(fileStream))
 			{
-				string readed = binaryReader.ReadString();
-				string check = binaryReader.ReadString();
+				string readed, check;
+				try
+				{
+					readed = binaryReader.ReadString();
+					check = binaryReader.ReadString();
+				}
+				catch (EndOfStreamException)
+				{
+					return false;
+				}
 				
 				// A hash that does not match the text rejects the file.
 				if (readed.ToSHA1() != check) {
@@ -396,9 +409,10 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 	}
 	
 	/// <summary>
-	/// On malformed JSON the error is logged and the previous config stays in place.
+	/// On malformed JSON the error is logged, the previous config stays in place and false is
+	/// returned.
 	/// </summary>
-	private void Parse(string text)
+	private bool Parse(string text)
 	{
 		try
 		{
@@ -409,7 +423,9 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 		catch (JSON.Exception ex)
 		{
 			Debug.LogError("[DalrilinAd]: " + ex.Message + " at line " + ex.Line + ".");
+			return false;
 		}
+		return true;
 	}
 
 	#region Ad management

@@ -187,8 +187,8 @@ public class DalrilinAudio : DalrilinSingleton<DalrilinAudio>
     }
     
     /// <summary>
-    /// Sound sources are never added to sourcesSound, so later Sound or SoundVolume changes do not
-    /// reach clips already playing.
+    /// Sound sources are kept in sourcesSound, so later Sound or SoundVolume changes reach clips
+    /// already playing.
     /// </summary>
     public static AudioSource Play(GameObject gameObject, AudioClip clip, bool loop = false)
     {
@@ -201,6 +201,8 @@ public class DalrilinAudio : DalrilinSingleton<DalrilinAudio>
         source.volume = SoundVolume;
         source.loop = loop;
         source.Play();
+
+        Instance.sourcesSound.Add(source);
 
         // One-shot sources remove themselves after the clip length. Looping ones stay until the
         // caller destroys them.
@@ -250,8 +252,9 @@ public class DalrilinAudio : DalrilinSingleton<DalrilinAudio>
     {
         foreach (AudioSource source in Instance.sourcesMusic)
         {
-            // A destroyed source compares equal to null in Unity, so reading clip on it can throw.
-            if (source.clip == Instance.clipsMusic[name])
+            // A destroyed source compares equal to null in Unity and is skipped, since reading clip on
+            // it throws.
+            if (source != null && source.clip == Instance.clipsMusic[name])
                 return true;
         }
         

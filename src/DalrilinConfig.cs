@@ -24,11 +24,14 @@ public class DalrilinConfig : DalrilinSingleton<DalrilinConfig>
         path = Application.persistentDataPath + "/config.bin";
 
         // A missing or corrupt cache is replaced by the default, so a later start reads that file.
+        // The stored time is cleared with it, so the server sends its config again.
         if (!TryLoadAndParse())
         {
             Parse(defaultConfigFile.text);
             
             Save(defaultConfigFile.text);
+
+            DalrilinConfigPrefs.TimeModified = 0;
         }
     }
 
@@ -69,18 +72,16 @@ public class DalrilinConfig : DalrilinSingleton<DalrilinConfig>
 
     private void UserREC_OnReplyConfig(NetSocket netSocket, string name, string text, int timeModified)
     {
-        if (name != configurationName)
+        if (name != configurationName || !Parse(text))
             return;
-
-        Parse(text);
         
         Save(text);
         
-        // The time is saved only after a reply for this configuration. The server compares it in
-        // RequestConfig to decide whether to send newer text.
+        // The time is saved only after a reply for this configuration that parses. The server
+        // compares it in RequestConfig to decide whether to send newer text.
         DalrilinConfigPrefs.TimeModified = timeModified;
 
-        Debug.Log("[DalrilinConfig]: Updated config (" + DateTimeExt.FromUnixTime(timeModified).ToString("yyyy-MM-dd hh:mm:ss") +  ").");
+        Debug.Log("[DalrilinConfig]: Updated config (" + DateTimeExt.FromUnixTime(timeModified).ToString("yyyy-MM-dd HH:mm:ss") +  ").");
     }
 
     private void RequestConfig()
@@ -116,8 +117,16 @@ public class DalrilinConfig : DalrilinSingleton<DalrilinConfig>
         {
             using (BinaryReader reader = new BinaryReader(stream))
             {
-                string text = reader.ReadString();
-                string hash = reader.ReadString();
+                string text, hash;
+                try
+                {
+                    text = reader.ReadString();
+                    hash = reader.ReadString();
+                }
+                catch (EndOfStreamException)
+                {
+                    return false;
+                }
 
                 // A hash mismatch means a truncated or altered file, and the default config is
                 // used instead.
@@ -133,9 +142,10 @@ public class DalrilinConfig : DalrilinSingleton<DalrilinConfig>
 
     /// <summary>
     /// Each top-level key names a type in this assembly whose public static field "config" gets the
-    /// deserialized value. Keys that match no type are ignored.
+    /// deserialized value. Keys that match no type are ignored. Malformed JSON is logged and gives
+    /// false.
     /// </summary>
-    private void Parse(string text)
+    private bool Parse(string text)
     {
         try
         {
@@ -160,6 +170,9 @@ public class DalrilinConfig : DalrilinSingleton<DalrilinConfig>
         catch(JSON.Exception exception)
         {
             Debug.LogError("[DalrilinConfig]: " + exception.Message + " at line " + exception.Line + ".");
+            return false;
         }
+
+        return true;
     }
 }

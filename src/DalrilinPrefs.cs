@@ -99,10 +99,15 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 		}
 	}
 	
+	/// <summary>
+	/// Saves here too: a pulse while the save thread is still inside a save is lost.
+	/// </summary>
 	void OnApplicationQuit()
 	{
 		thread = null;
 		SaveAll();
+		lock(signal)
+			Save();
 	}
 
 	void OnApplicationPause(bool pause)
@@ -194,9 +199,11 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 		while(thread != null)
 		{
 			lock(signal)
+			{
 				Monitor.Wait(signal);
-			
-			Save();
+				
+				Save();
+			}
 		}
 	}
 

@@ -181,6 +181,8 @@ public class DalrilinSocial : DalrilinSingleton<DalrilinSocial>
 	void ReportHighscoreInternal(string name, int score)
 	{
 		Highscore highscore = highscores.Find(x => x.name == name);
+		// A name missing from the list stays pending; it has no id to report to.
+		if(highscore == null) return;
 
 		string id = highscore.googlePlayGamesID;
 		Social.Active.ReportScore(score, id, (bool success) =>
@@ -194,6 +196,7 @@ public class DalrilinSocial : DalrilinSingleton<DalrilinSocial>
 	void ReportAchievementInternal(string name)
 	{
 		Achievement achievement = achievements.Find(x => x.name == name);
+		if(achievement == null) return;
 
 		string id = achievement.googlePlayGamesID;
 		double progress = 1.0;

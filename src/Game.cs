@@ -475,8 +475,8 @@ public class Game : SingletonBehaviour<Game> {
 			}
 		}
 		
-		// Any pathway whose last bubble reaches its maximum loses the level; this may fire on
-		// several frames until pausing disables Update.
+		// Any pathway whose last bubble reaches its maximum loses the level; Lose pauses, which
+		// disables Update.
 		for(var i = 0; i < Pathway.all.Count; i++) {
 			if(Pathway.all[i].Bubbles.Count <= 0)
 				continue;
@@ -623,11 +623,21 @@ public class Game : SingletonBehaviour<Game> {
 		}
 	}
 	
+	/// <summary>
+	/// Complete and Lose pause at once, so a second verdict in the same frame finds the level
+	/// judged.
+	/// </summary>
 	private void Complete() {
+		if(IsPaused)
+			return;
+		IsPaused = true;
 		Coroutine.Create(CoroutineWin());
 	}
 	
 	private void Lose() {
+		if(IsPaused)
+			return;
+		IsPaused = true;
 		Coroutine.Create(CoroutineLoseOrSave());
 	}
 	

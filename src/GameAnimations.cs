@@ -44,8 +44,8 @@ public class GameAnimations : MonoBehaviour {
 	private List<GameObject> GetRandomBubbles(int n) {
 		var returnValue = new List<GameObject>();
 		
-		// Only bubbles before the first one with negative W are eligible; if there are none,
-		// Random.Range(0, 0) returns 0.
+		// Only bubbles before the first one with negative W are eligible; if there are none, none
+		// is picked.
 		var index = 0;
 		while(index < PathwayBubble.all.Count) {
 			if(PathwayBubble.all[index].W < 0)
@@ -53,7 +53,7 @@ public class GameAnimations : MonoBehaviour {
 			index++;
 		}
 		
-		for(var i = 0; i < n; i++)
+		for(var i = 0; index > 0 && i < n; i++)
 			returnValue.Add(PathwayBubble.all[Random.Range(0, index)].gameObject);
 		
 		return returnValue;

@@ -104,7 +104,7 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 	
 	/// <summary>
 	/// Pushes every bubble of a pathway back each frame until its last bubble is at least bonusW
-	/// short of WMaximum, then unpauses.
+	/// short of WMaximum, then unpauses. An empty pathway has nothing to push.
 	/// </summary>
 	private IEnumerator CoroutineW() {
 		bool movedBubblesBack;
@@ -113,6 +113,8 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 			movedBubblesBack = false;
 			
 			for (int i = 0; i < Pathway.all.Count; i++) {
+				if (Pathway.all[i].Bubbles.Count <= 0)
+					continue;
 				PathwayBubble pathwayBubble = Pathway.all[i].Bubbles.Last();
 				
 				if (pathwayBubble.W > Pathway.all[i].WMaximum - Game.config.levels[Game.CurrentLevel].saveMe.bonusW) {

@@ -128,11 +128,12 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 		levelMe = GamePrefs.Level;
 		levelLast = GamePrefs.LevelLast;
 		// Clamps to the last configured level, so a finished game keeps the avatar on the final
-		// level.
+		// level, and to the last level button on the map.
 		if(levelMe >= Game.config.levels.Length)
 		{
 			levelMe = Game.config.levels.Length - 1;
 		}
+		levelMe = levelMe < buttonsLevels.Count ? levelMe : buttonsLevels.Count - 1;
 		avatarFrameMe.transform.parent = map.transform;
 		// On progress since the last visit, the saved LevelLast is updated first. The avatar then
 		// starts at the old level and animates to the new one, so the move plays only once.

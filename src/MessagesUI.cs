@@ -157,7 +157,7 @@ public class MessagesUI : SingletonBehaviour<MessagesUI>
 		
 		for (int i = removeIndex; i < this.requestViews.Count; i++)
 		{
-		    MoveCoroutine.Decelerate(this.requestViews[i].gameObject, new Vector3(0f, 1.6f - (i * 1.6f)), 0.5f, true);
+		    MoveCoroutine.Decelerate(this.requestViews[i].gameObject, new Vector3(0f, 1.6f - (i * 1.6f), -1f), 0.5f, true);
 	
 		    yield return 0.1f;
 		}

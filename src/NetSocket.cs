@@ -80,6 +80,7 @@ public class NetSocket : MonoBehaviour
     public void Disconnect()
     {
         socket.Close(3000);
+        size = 0;
         OnDisconnect(this);
         Awake();
     }
@@ -171,7 +172,8 @@ public class NetSocket : MonoBehaviour
 
     private void Receive_OnCompleted(object sender, SocketAsyncEventArgs args)
     {
-        if (args.SocketError != SocketError.Success) { errorOccured = true; return; }
+        // Zero bytes received means the peer closed the connection.
+        if (args.SocketError != SocketError.Success || args.BytesTransferred == 0) { errorOccured = true; return; }
 
         size += args.BytesTransferred;
         waitingForReceive = false;

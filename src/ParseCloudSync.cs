@@ -150,6 +150,7 @@ public class ParseCloudSync : SingletonBehaviour<ParseCloudSync>
 
     IEnumerator CoroutineConnection()
     {
+        connected = false;
         Task<ParseUser> taskLogIn = ParseFacebookUtils.LogInAsync(FB.UserId, FB.AccessToken, FB.AccessTokenExpiresAt);
         while (!taskLogIn.IsCompleted)
             yield return null;
@@ -158,19 +159,25 @@ public class ParseCloudSync : SingletonBehaviour<ParseCloudSync>
         if (taskLogIn.IsFaulted || !ParseUser.CurrentUser.IsAuthenticated)
         {
             Debug.LogError("[ParseCloudSync]: Failed to connect. Retrying in " + timeReconnect + "...");
-            // Yielding a float does not wait in a Unity coroutine, so the retry starts on the next
-            // frame, not after timeReconnect seconds.
+            // DalrilinCoroutine waits timeReconnect seconds on this float before the retry.
             yield return timeReconnect;
             Connect();
             yield break;
         }
 
-        connected = true;
         Debug.Log("[ParseCloudSync]: Logged in.");
 
         Task<ParseUser> taskFetch = ParseUser.CurrentUser.FetchAsync();
         while (!taskFetch.IsCompleted)
             yield return null;
+        // Nothing is pushed before the cloud record is known, so a push can't overwrite newer
+        // cloud progress; a failed fetch leaves the sync off until the next login.
+        if (taskFetch.IsFaulted)
+        {
+            Debug.LogError("[ParseCloudSync]: " + taskFetch.Exception);
+            yield break;
+        }
+        connected = true;
 
         // A record with no udid has never been pushed, so there is nothing to pull and no conflict
         // to flag.

@@ -133,6 +133,14 @@ public class CoreTests
 		WriteBin("config.bin", cached, Sha1(cached + " "));
 		LoadConfig(bundled);
 		Assert.Equal(coins, Currency.config.coinsDefault);
+
+		// A truncated file falls back too.
+		WriteBin("config.bin", cached, Sha1(cached));
+		LoadConfig(bundled);
+		using (FileStream file = File.Open(SavePath("config.bin"), FileMode.Open))
+			file.SetLength(file.Length / 2);
+		LoadConfig(bundled);
+		Assert.Equal(coins, Currency.config.coinsDefault);
 		using (BinaryReader reader = new BinaryReader(File.OpenRead(SavePath("config.bin"))))
 		{
 			Assert.Equal(bundled, reader.ReadString());
@@ -273,6 +281,16 @@ public class CoreTests
 		DalrilinAudio.Music = false;
 		Assert.True(music.mute);
 		Assert.True(DalrilinAudio.Play("Win").mute);
+		// A looping sound follows the sound toggle and volume while it plays.
+		AudioSource loop = DalrilinAudio.Play("Shoot", true);
+		DalrilinAudio.Sound = true;
+		DalrilinAudio.SoundVolume = 0.5f;
+		Assert.False(loop.mute);
+		Assert.Equal(0.5f, loop.volume);
+		DalrilinAudio.Sound = false;
+		DalrilinAudio.SoundVolume = 1f;
+		Assert.True(loop.mute);
+		UnityEngine.Object.Destroy(loop);
 		AudioSource menu = DalrilinAudio.PlayMusic("Menu");
 		Assert.True(menu.mute);
 		string saved = DalrilinPrefs.Data["DalrilinAudioPrefs"];
@@ -285,5 +303,6 @@ public class CoreTests
 		UnityEngine.Object.Destroy(music);
 		UnityEngine.Object.Destroy(menu);
 		World.Frames(1);
+		Assert.False(DalrilinAudio.IsMusicPlaying("Game"));
 	}
 }

@@ -456,10 +456,15 @@ public class MenuTests : IDisposable
 		GamePrefs.LevelLast = 6;
 		Hud();
 		BuildMap(4);
-		// LevelSelectUI.Start then indexes the buttons with the level clamped to the configuration
-		// only (src/LevelSelectUI.cs:136-140), which throws here; reported, not asserted.
-		Record.Exception(() => World.Frames(1));
-		Assert.Equal(new Vector3(-3f, -7f, 0f), GameObject.Find("/LevelSelect/Map").transform.position);
+		World.Frames(1);
+		Transform map = GameObject.Find("/LevelSelect/Map").transform;
+		Assert.Equal(new Vector3(-3f, -7f, 0f), map.position);
+		// The player's avatar stands at the last button too.
+		List<float> avatars = new List<float>();
+		for (int i = 0; i < map.childCount; i++)
+			if (map.GetChild(i).gameObject.FindChild("Avatar") != null)
+				avatars.Add(map.GetChild(i).localPosition.x);
+		Assert.Equal(new[] { 3f }, avatars);
 
 	}
 

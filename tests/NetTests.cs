@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -86,6 +89,47 @@ public class NetTests
 		SocialTests.Logged(Authenticate, log => log.Contains(device));
 		Assert.True(DalrilinNet.IsAuthenticated);
 		Assert.Equal(user, DalrilinNet.UserID);
+	}
+
+	// Rule of J06: a connection the server closes is a disconnect, and the next connection starts a
+	// fresh stream, with nothing left of the last one's unfinished message.
+	[Fact]
+	public void AClosedConnectionDisconnectsAndTheNextStartsAFreshStream()
+	{
+		World.Start();
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		ushort port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
+		NetSocket socket = new GameObject("SocketTest").AddComponent<NetSocket>();
+		socket.Interface = UserREC.Interface;
+		int disconnects = 0, requests = 0;
+		socket.OnDisconnect += s => disconnects++;
+		Callback<NetSocket> onRequest = s => { if (s == socket) requests++; };
+		UserREC.OnRequestDeviceInfo += onRequest;
+		try
+		{
+			Task<Socket> accept = listener.AcceptSocketAsync();
+			socket.Connect("127.0.0.1", port);
+			UntilThreads(() => accept.IsCompleted && socket.IsConnected);
+			accept.Result.Send(new byte[] { 16, 0 });
+			accept.Result.Shutdown(SocketShutdown.Both);
+			accept.Result.Close();
+			UntilThreads(() => disconnects == 1);
+
+			accept = listener.AcceptSocketAsync();
+			socket.Connect("127.0.0.1", port);
+			UntilThreads(() => accept.IsCompleted && socket.IsConnected);
+			NetStream message = UserREC.OnRequestDeviceInfo.Call();
+			accept.Result.Send(message.Data, 0, message.Size + 4, SocketFlags.None);
+			UntilThreads(() => requests == 1);
+			accept.Result.Close();
+		}
+		finally
+		{
+			UserREC.OnRequestDeviceInfo -= onRequest;
+			listener.Stop();
+			World.Remove("SocketTest");
+		}
 	}
 
 	// J04

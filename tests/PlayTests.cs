@@ -287,6 +287,28 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
+	public void AnOverflowSaveMePushesTheChainBackPastAnEmptyTrack() // J39, the push-back save
+	{
+		Build(Level(GameMode.Classic, new[] { 1 }, new[] { 0 }));
+		Pathway pathway = Ready();
+		// A second track, whose chain is cleared.
+		World.Make("/Level/Pathway2/#0").transform.position = new Vector3(-4, 2, 0);
+		World.Make("/Level/Pathway2/#1").transform.position = new Vector3(4, 2, 0);
+		Pathway empty = Add<Pathway>("/Level/Pathway2");
+		World.Until(() => empty.Bubbles.Count == 1 && empty.BubblesRemaining == 0);
+		PathwayBubble cleared = empty.Bubbles[0];
+		empty.Remove(cleared);
+		UnityEngine.Object.Destroy(cleared.gameObject);
+
+		World.Until(() => GameSaveMeUI.Popup.IsVisible, 30);
+		World.Frames(12);
+		Click("/Game/PopupSaveMe/ButtonSaveFree");
+		Assert.Equal("0", LastEvent().arguments["reason"]);
+		World.Until(() => !Game.IsPaused, 5);
+		Assert.True(pathway.Bubbles[0].W < pathway.WMaximum - 2);
+	}
+
+	[Fact]
 	public void AOneStarWinSavesProgressAndPaysCoinsAndEnergy() // J40
 	{
 		Build(Level(GameMode.Classic, new[] { 2 }, new[] { 0 }));

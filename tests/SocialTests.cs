@@ -318,14 +318,19 @@ public class SocialTests
 		{
 			DalrilinSocial.ReportAchievement("Combo Amateur");
 			DalrilinSocial.ReportHighscore("Total Score", 1234);
+			// Names the game services don't list have no id and stay pending.
+			DalrilinSocial.ReportAchievement("No Such Achievement");
+			DalrilinSocial.ReportHighscore("No Such Board", 1);
 			World.Frames(3);
-			Assert.Single(DalrilinSocialPrefs.PendingAchievements);
-			Assert.Single(DalrilinSocialPrefs.PendingHighscores);
+			Assert.Equal(2, DalrilinSocialPrefs.PendingAchievements.Count);
+			Assert.Equal(2, DalrilinSocialPrefs.PendingHighscores.Count);
 
 			DalrilinSocial.ShowAchievements();
 			// The player picks an account while the sign-in dialog is up.
 			Social.TestSignIn("g49", "Player 49");
-			World.Until(() => DalrilinSocialPrefs.PendingAchievements.Count == 0 && DalrilinSocialPrefs.PendingHighscores.Count == 0);
+			World.Until(() => DalrilinSocialPrefs.PendingAchievements.Count == 1 && DalrilinSocialPrefs.PendingHighscores.Count == 1);
+			Assert.Equal("No Such Achievement", DalrilinSocialPrefs.PendingAchievements[0]);
+			Assert.True(DalrilinSocialPrefs.PendingHighscores.ContainsKey("No Such Board"));
 			Assert.True(signedIn);
 			Assert.Equal("g49", DalrilinSocialPrefs.Id);
 			Assert.Equal("Player 49", DalrilinSocialPrefs.Name);
@@ -384,6 +389,16 @@ public class SocialTests
 					avatars.Add(avatar.GetComponent<AvatarView>().UserID + "@" + Math.Round(map.GetChild(i).localPosition.x));
 			}
 			Assert.Equal(new[] { "me50@0", "Ann@3", "Bob@1", "Cid@3" }, avatars);
+
+			// A view switched to another user mid-download keeps each picture under its own user.
+			AvatarView view = map.gameObject.GetComponentInChildren<AvatarView>();
+			string first = "u50a-" + Guid.NewGuid().ToString("N"), second = "u50b-" + Guid.NewGuid().ToString("N");
+			view.UserID = first;
+			view.UserID = second;
+			System.Collections.IDictionary cache = (System.Collections.IDictionary)typeof(AvatarView).GetField("cache", Hidden).GetValue(null);
+			World.Until(() => cache.Contains(second), 2);
+			World.Frames(2);
+			Assert.True(cache.Contains(first));
 
 			SocialUI.PopupFacebook.Show(true);
 			Transform players = GameObject.Find("/Social/PopupFacebook/Offset/Connected/Players").transform;
