@@ -3,7 +3,7 @@ using Xunit;
 
 public class BootTests
 {
-	// J01: from the Loading scene Main.Start opened, through the UI scene loads, to the menu.
+	// From the Loading scene Main.Start opened, through the UI scene loads, to the menu.
 	[Fact]
 	public void LoadingLoadsTheUIScenesThenShowsTheMenu()
 	{
@@ -46,7 +46,6 @@ public class BootTests
 		World.Remove("Menu", "Help");
 	}
 
-	// J02
 	[Fact]
 	public void FirstLaunchSetsTheDefaultBalances()
 	{

@@ -55,7 +55,6 @@ public class CoreTests
 			NetTests.UntilThreads(() => !DalrilinAnalyticsPrefs.HasPendingEvents);
 	}
 
-	// J03
 	[Fact]
 	public void PrefsAreAutosavedToPrefsBinWithTheirSha1()
 	{
@@ -78,7 +77,7 @@ public class CoreTests
 		Assert.False(CurrencyPrefs.Instance.Dirty);
 	}
 
-	// Rule of J03: one bad hash wipes every prefs class and is reported.
+	// One bad hash wipes every prefs class and is reported.
 	[Fact]
 	public void CorruptPrefsAreAllClearedAndReported()
 	{
@@ -117,7 +116,7 @@ public class CoreTests
 		}
 	}
 
-	// Rule of J04: config.bin is used only while its hash matches.
+	// config.bin is used only while its hash matches.
 	[Fact]
 	public void ConfigCacheWithABadHashFallsBackToTheBundledFile()
 	{
@@ -160,7 +159,7 @@ public class CoreTests
 		World.Remove("ConfigProbe");
 	}
 
-	// Rule of J03/J04/J08: parse errors are logged with their line.
+	// Parse errors are logged with their line.
 	[Fact]
 	public void JsonErrorsReportTheirLine()
 	{
@@ -231,7 +230,6 @@ public class CoreTests
 		Assert.Equal("after stopped", log[log.Count - 1]);
 	}
 
-	// J08
 	[Fact]
 	public void LocaleLooksUpKeysAndASwitchRelocalizesTexts()
 	{
@@ -261,7 +259,6 @@ public class CoreTests
 		World.Remove("LocaleTest");
 	}
 
-	// J09
 	[Fact]
 	public void AudioPlaysClipsByNameAndTogglesArePersisted()
 	{

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Currency, energy, billing, store, rewards and the popups that sell or give them (J13-J26).
+/// Currency, energy, billing, store, rewards and the popups that sell or give them.
 /// Each test sets the balances and store state it needs; Dispose removes the roots built here.
 /// </summary>
 public class EconomyTests : IDisposable
@@ -21,7 +21,6 @@ public class EconomyTests : IDisposable
 			"WheelOfFortune", "EconomyBadge", "EconomyPowerUp");
 	}
 
-	// J13
 	[Fact]
 	public void SpendingAndBalanceEvents()
 	{
@@ -65,7 +64,6 @@ public class EconomyTests : IDisposable
 		Assert.Equal(spent, StatsPrefs.CoinsSpent + StatsPrefs.GemsSpent + StatsPrefs.EnergySpent);
 	}
 
-	// J14
 	[Fact]
 	public void EnergyRegeneratesOnePointPerPeriod()
 	{
@@ -112,7 +110,6 @@ public class EconomyTests : IDisposable
 		Assert.Equal(0, CurrencyPrefs.EnergyTime);
 	}
 
-	// J15
 	[Fact]
 	public void CurrencyHudShowsBalancesWhileAcquired()
 	{
@@ -141,7 +138,6 @@ public class EconomyTests : IDisposable
 		Assert.Equal(new Vector3(0, 2), hud.transform.localPosition);
 	}
 
-	// J16
 	[Fact]
 	public void EnergyPopupRefillsAndRaisesTheLimit()
 	{
@@ -197,7 +193,6 @@ public class EconomyTests : IDisposable
 		StorePrefs.IsExtraPurchased[2] = false;
 	}
 
-	// J17
 	[Fact]
 	public void BuyingCurrencyPacks()
 	{
@@ -258,7 +253,7 @@ public class EconomyTests : IDisposable
 		Assert.True(buy.enabled);
 	}
 
-	// J18: a priced sku shows its price; a purchase paid while the store was away is credited, and
+	// A priced sku shows its price; a purchase paid while the store was away is credited, and
 	// consumed, at the next restore.
 	[Fact]
 	public void BillingFetchesPricesAndRestoresOwnedPurchases()
@@ -294,7 +289,6 @@ public class EconomyTests : IDisposable
 		}
 	}
 
-	// J19
 	[Fact]
 	public void FreeGemsForALikeComeAfterFiveSeconds()
 	{
@@ -321,7 +315,6 @@ public class EconomyTests : IDisposable
 		CurrencyPrefs.HasLikedFacebookPage = false;
 	}
 
-	// J20
 	[Fact]
 	public void StoreUpgradesConsumesAndSellsExtras()
 	{
@@ -362,7 +355,6 @@ public class EconomyTests : IDisposable
 		ResetStore();
 	}
 
-	// J21
 	[Fact]
 	public void StoreUnlocksAndSelectsACharacter()
 	{
@@ -402,7 +394,6 @@ public class EconomyTests : IDisposable
 		ResetStore();
 	}
 
-	// J22
 	[Fact]
 	public void PowerUpPackBoughtFromTheOffer()
 	{
@@ -452,7 +443,6 @@ public class EconomyTests : IDisposable
 		}
 	}
 
-	// J23
 	[Fact]
 	public void WinningTheUnlockLevelUnlocksAPowerUpAnnouncedOnTheMap()
 	{
@@ -495,7 +485,6 @@ public class EconomyTests : IDisposable
 		ResetStore();
 	}
 
-	// J24
 	[Fact]
 	public void StoreBadgeCountsAffordableUpgrades()
 	{
@@ -524,7 +513,6 @@ public class EconomyTests : IDisposable
 		ResetStore();
 	}
 
-	// J25
 	[Fact]
 	public void RewardPopupGivesTheRewardOnShow()
 	{
@@ -543,7 +531,6 @@ public class EconomyTests : IDisposable
 		Assert.Equal(100, Currency.Coins);
 	}
 
-	// J26
 	[Fact]
 	public void WheelOfFortuneSpinGivesAPrizeAndPricesTheNextSpin()
 	{

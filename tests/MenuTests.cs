@@ -20,7 +20,7 @@ public class MenuTests : IDisposable
 
 	static readonly string debugBuild = Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD");
 
-	// The holder count before Hud() built the bar; the overlay's sprite J10 watches.
+	// The holder count before Hud() built the bar; the overlay's sprite the transition test watches.
 	int held = int.MinValue;
 	tk2dSprite shade;
 
@@ -267,7 +267,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J10_TransitionFadesTheOverlayAroundTheLoadAndNullQuits()
+	public void TransitionFadesTheOverlayAroundTheLoadAndNullQuits()
 	{
 		World.Start();
 		Application.LoadLevel("Loading");
@@ -322,7 +322,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J11_BackKeyClosesTheMapPopupThenLeavesTheMapAndTogglesPauseInALevel()
+	public void BackKeyClosesTheMapPopupThenLeavesTheMapAndTogglesPauseInALevel()
 	{
 		World.Start();
 		Application.LoadLevel("LevelSelect");
@@ -363,7 +363,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J12_QuitPromptOpensOnBackClosesOnNoAndQuitsOnYes()
+	public void QuitPromptOpensOnBackClosesOnNoAndQuitsOnYes()
 	{
 		World.Start();
 		Application.LoadLevel("Menu");
@@ -374,7 +374,7 @@ public class MenuTests : IDisposable
 		World.Make("/Menu").AddComponent<MenuQuitUI>();
 		World.Frames(1);
 
-		// J11: back outside the map and the levels toggles the quit prompt.
+		// Back outside the map and the levels toggles the quit prompt.
 		Input.PressKey(KeyCode.Escape);
 		Shown(popup);
 		World.Frames(1);
@@ -392,7 +392,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J27_MainMenuShowsItsButtonsAndPlayOpensTheMap()
+	public void MainMenuShowsItsButtonsAndPlayOpensTheMap()
 	{
 		World.Start();
 		FB.TestSignOut();
@@ -417,7 +417,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J28_LevelMapNumbersStarsLocksAndScrollsToTheCurrentLevel()
+	public void LevelMapNumbersStarsLocksAndScrollsToTheCurrentLevel()
 	{
 		World.Start();
 		QuietMapStart();
@@ -469,7 +469,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J29_LevelInfoShowsTheLevelAndPlaySpendsEnergyToStartIt()
+	public void LevelInfoShowsTheLevelAndPlaySpendsEnergyToStartIt()
 	{
 		World.Start();
 		FB.TestSignOut();
@@ -502,7 +502,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J30_TutorialsPlayLevelsOneAndTwoForOneEnergyEach()
+	public void TutorialsPlayLevelsOneAndTwoForOneEnergyEach()
 	{
 		World.Start();
 		Currency.Energy = 2;
@@ -531,7 +531,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J58_RatePromptAfterNLevelEndsAndNowOpensTheStorePage()
+	public void RatePromptAfterNLevelEndsAndNowOpensTheStorePage()
 	{
 		World.Start();
 		RatePrefs.Never = false;
@@ -587,7 +587,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J59_SettingsShowsStateTogglesSoundAndMusicAndSwitchesLanguage()
+	public void SettingsShowsStateTogglesSoundAndMusicAndSwitchesLanguage()
 	{
 		World.Start();
 		FB.TestSignOut();
@@ -668,7 +668,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J60_FeedbackShakesWhenEmptyAndSendsTheText()
+	public void FeedbackShakesWhenEmptyAndSendsTheText()
 	{
 		World.Start();
 		RatePrefs.Never = false;
@@ -697,7 +697,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J61_DebugMenuOnlyInDebugBuildsGrantsKravaAndClearsData()
+	public void DebugMenuOnlyInDebugBuildsGrantsKravaAndClearsData()
 	{
 		World.Start();
 		Action build = () =>
@@ -734,7 +734,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void J62_SettingsHelpButtonShowsTheHelpPopupWhichResetsItsPageAndCloses()
+	public void SettingsHelpButtonShowsTheHelpPopupWhichResetsItsPageAndCloses()
 	{
 		World.Start();
 		Hud();

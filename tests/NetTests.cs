@@ -71,7 +71,6 @@ public class NetTests
 			return new[] { reader.ReadString(), reader.ReadString() };
 	}
 
-	// J06
 	[Fact]
 	public void ConnectsAndAuthenticatesWithTheDevice()
 	{
@@ -91,7 +90,7 @@ public class NetTests
 		Assert.Equal(user, DalrilinNet.UserID);
 	}
 
-	// Rule of J06: a connection the server closes is a disconnect, and the next connection starts a
+	// A connection the server closes is a disconnect, and the next connection starts a
 	// fresh stream, with nothing left of the last one's unfinished message.
 	[Fact]
 	public void AClosedConnectionDisconnectsAndTheNextStartsAFreshStream()
@@ -132,7 +131,6 @@ public class NetTests
 		}
 	}
 
-	// J04
 	[Fact]
 	public void ServerConfigReplacesTheBundledConfig()
 	{
@@ -157,13 +155,12 @@ public class NetTests
 		Assert.Equal(coins, Currency.config.coinsDefault);
 	}
 
-	// J05
 	[Fact]
 	public void AdConfigFromTheServerDecidesTheInterstitials()
 	{
 		World.Start();
 		string bundled = Bundled("ads_Android Google.json");
-		string changed = bundled.Replace("\"occurrences\": [", "\"occurrences\": [\n\t\t{\"name\": \"J05\", \"every\": 2},");
+		string changed = bundled.Replace("\"occurrences\": [", "\"occurrences\": [\n\t\t{\"name\": \"Interstitial\", \"every\": 2},");
 		Assert.NotEqual(bundled, changed);
 		try
 		{
@@ -173,11 +170,11 @@ public class NetTests
 
 			// Unknown to the bundled config, the counter would only rise; the served one shows an ad
 			// on every second call and starts counting again.
-			DalrilinAdPrefs.Occurances["J05"] = 0;
-			DalrilinAd.ShowInterstitial("J05");
-			Assert.Equal(1, DalrilinAdPrefs.Occurances["J05"]);
-			DalrilinAd.ShowInterstitial("J05");
-			Assert.Equal(0, DalrilinAdPrefs.Occurances["J05"]);
+			DalrilinAdPrefs.Occurances["Interstitial"] = 0;
+			DalrilinAd.ShowInterstitial("Interstitial");
+			Assert.Equal(1, DalrilinAdPrefs.Occurances["Interstitial"]);
+			DalrilinAd.ShowInterstitial("Interstitial");
+			Assert.Equal(0, DalrilinAdPrefs.Occurances["Interstitial"]);
 		}
 		finally
 		{
@@ -186,20 +183,19 @@ public class NetTests
 		}
 	}
 
-	// J07
 	[Fact]
 	public void AnalyticsEventsAreQueuedAndSent()
 	{
 		Authenticate();
-		DalrilinAnalytics.Log("J07", new Dictionary<string, string> { { "level", "3" } });
+		DalrilinAnalytics.Log("LevelStart", new Dictionary<string, string> { { "level", "3" } });
 		Assert.True(DalrilinAnalyticsPrefs.HasPendingEvents);
-		Assert.Contains(DalrilinAnalyticsPrefs.List, e => e.name == "J07" && e.arguments["level"] == "3");
+		Assert.Contains(DalrilinAnalyticsPrefs.List, e => e.name == "LevelStart" && e.arguments["level"] == "3");
 
 		UntilThreads(() => !DalrilinAnalyticsPrefs.HasPendingEvents);
 		Assert.Empty(DalrilinAnalyticsPrefs.List);
 	}
 
-	// Rule of J04-J07: the wire format of every type UserREC sends.
+	// The wire format of every type UserREC sends.
 	[Fact]
 	public void NetStreamCarriesEveryTypeUserRECSends()
 	{

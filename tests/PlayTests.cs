@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Playing a level (J31-J42) and the rules the level rests on. Each test plays a level of its own,
+/// Playing a level and the rules the level rests on. Each test plays a level of its own,
 /// put in place of the last configured level, through Game.Play; Build then lays out the Level and
 /// Game scenes (and the resident UI scenes they call: PowerUpSelect, Social, Gift) the way the
 /// classes look them up. The pathway is a straight track from x -4 to 4 (WMaximum 8). The mouse
@@ -13,7 +13,7 @@ using Xunit;
 public class PlayTests : IDisposable
 {
 	[Fact]
-	public void LevelOpensWithTheObjectivesCatThenRollsTheChainIn() // J31
+	public void LevelOpensWithTheObjectivesCatThenRollsTheChainIn()
 	{
 		Build(Level(GameMode.Classic, new[] { 10 }, new[] { 0, 1, 2 }));
 		Popup cat = GameObject.Find("/Game/Cat").GetComponent<Popup>();
@@ -53,7 +53,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void GameShootAimsAndFiresWithTheMouseAndATapOnThePlatformShiftsTheAmmo() // J32
+	public void GameShootAimsAndFiresWithTheMouseAndATapOnThePlatformShiftsTheAmmo()
 	{
 		Build(Level(GameMode.Shots, new[] { 4 }, new[] { 0 }));
 		Pathway pathway = Ready();
@@ -118,7 +118,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void AMatchClearsItsRunAndAPulledBackPartCombosIntoAHorseshoe() // J33, rule: a run cleared and scored
+	public void AMatchClearsItsRunAndAPulledBackPartCombosIntoAHorseshoe() // Rule: a run cleared and scored
 	{
 		Game.Config.Level level = Level(GameMode.Classic, new[] { 5, 5 }, new[] { 0 });
 		level.scores = new[] { 50, 100, 200 };
@@ -146,7 +146,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void AClearedBoardEndsTheWaveAndTheLastIsWonByItsConditions() // J34, rule: a wave ended, a level won by its conditions
+	public void AClearedBoardEndsTheWaveAndTheLastIsWonByItsConditions() // Rule: a wave ended, a level won by its conditions
 	{
 		Build(Level(GameMode.Classic, new[] { 2, 3 }, new[] { 0 },
 			new ScoreCondition { amount = 70 }, new ColorCondition { color = 0, amount = 7 }, new HorseshoeCondition { horseshoe = 0, amount = 2 }));
@@ -167,7 +167,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void ATimeLevelComboAddsATimeBubbleThatGivesTime() // J35
+	public void ATimeLevelComboAddsATimeBubbleThatGivesTime()
 	{
 		World.Start();
 		TimeBubble.config = new TimeBubble.Config { requiredCombo = 1, time = 10 };
@@ -189,7 +189,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void ACastPowerUpUsesStockStartsItsCooldownAndSlowsTheChain() // J36
+	public void ACastPowerUpUsesStockStartsItsCooldownAndSlowsTheChain()
 	{
 		World.Start();
 		StorePrefs.IsPowerUpUnlocked[5] = true;
@@ -216,7 +216,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void TheHudShowsTimeConditionsStarsAndChain() // J37
+	public void TheHudShowsTimeConditionsStarsAndChain()
 	{
 		Game.Config.Level level = Level(GameMode.Time, new[] { 2, 2 }, new[] { 0 }, new ScoreCondition { amount = 1000 });
 		level.time = 75;
@@ -236,7 +236,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void PauseContinueAndLeaveTheLevel() // J38
+	public void PauseContinueAndLeaveTheLevel()
 	{
 		Build(Level(GameMode.Classic, new[] { 4 }, new[] { 0 }));
 		Ready();
@@ -263,7 +263,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void OutOfTimeTheSaveMeOfferGivesBonusTime() // J39, rule: the clock judges only a level in play
+	public void OutOfTimeTheSaveMeOfferGivesBonusTime() // Rule: the clock judges only a level in play
 	{
 		Game.Config.Level level = Level(GameMode.Time, new[] { 4 }, new[] { 0 }, new ScoreCondition { amount = 1000 });
 		level.time = 2;
@@ -287,7 +287,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void AnOverflowSaveMePushesTheChainBackPastAnEmptyTrack() // J39, the push-back save
+	public void AnOverflowSaveMePushesTheChainBackPastAnEmptyTrack() // The push-back save
 	{
 		Build(Level(GameMode.Classic, new[] { 1 }, new[] { 0 }));
 		Pathway pathway = Ready();
@@ -309,7 +309,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void AOneStarWinSavesProgressAndPaysCoinsAndEnergy() // J40
+	public void AOneStarWinSavesProgressAndPaysCoinsAndEnergy()
 	{
 		Build(Level(GameMode.Classic, new[] { 2 }, new[] { 0 }));
 		GamePrefs.Level = index;
@@ -336,7 +336,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void AFailedConditionLosesAndTheDeclinedSaveShowsTheLostScreen() // J41, rule: a level lost by its conditions
+	public void AFailedConditionLosesAndTheDeclinedSaveShowsTheLostScreen() // Rule: a level lost by its conditions
 	{
 		Build(Level(GameMode.Classic, new[] { 2 }, new[] { 0 }, new ScoreCondition { amount = 30 }, new HorseshoeCondition { horseshoe = 1, amount = 1 }));
 		Pathway pathway = Ready();
@@ -358,7 +358,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void AClearedGiftBubbleIsRevealedAndPaidBeforeTheLevelCompletePopup() // J42 (and J35's GiftBubble)
+	public void AClearedGiftBubbleIsRevealedAndPaidBeforeTheLevelCompletePopup() // Also the gift bubble
 	{
 		World.Start();
 		Gift.config = new Gift.Config { gifts = new[] { new Gift.Config.Gift { type = "Gems", chance = 1, amount = 3 } } };

@@ -8,13 +8,12 @@ using Xunit;
 
 /// <summary>
 /// Achievements, stats, Google Play and Facebook sign-in, the social popups, requests, cloud sync
-/// and ads (J43-J57).
+/// and ads.
 /// </summary>
 public class SocialTests
 {
 	const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
 
-	// J43
 	[Fact]
 	public void ComboPastTheFirstTierRaisesTheCompletionNotice()
 	{
@@ -56,7 +55,7 @@ public class SocialTests
 		}
 	}
 
-	// J44: the counter counts every tier, so with everything claimed it reads 35/35.
+	// The counter counts every tier, so with everything claimed it reads 35/35.
 	[Fact]
 	public void ClaimingTheLastTierPaysItsRewardAndCompletesTheCounter()
 	{
@@ -157,7 +156,6 @@ public class SocialTests
 		}
 	}
 
-	// J45
 	[Fact]
 	public void SpendingAndRecordsGoToTheLifetimeStatsAndTheStatsTab()
 	{
@@ -197,7 +195,6 @@ public class SocialTests
 		}
 	}
 
-	// J46
 	[Fact]
 	public void TheTotalScoreWaitsUntilGooglePlayTakesIt()
 	{
@@ -221,7 +218,7 @@ public class SocialTests
 		}
 	}
 
-	// J47: logged out, the sign-in fails; signed in, the Graph name call names the player.
+	// Logged out, the sign-in fails; signed in, the Graph name call names the player.
 	[Fact]
 	public void FacebookSignInSavesTheIdAndTheNameGraphAnswers()
 	{
@@ -261,7 +258,6 @@ public class SocialTests
 		}
 	}
 
-	// J48
 	[Fact]
 	public void SettingsLogoutSignsOutOfFacebookAndGoesToTheMenu()
 	{
@@ -302,7 +298,7 @@ public class SocialTests
 		}
 	}
 
-	// J49: the game-services tab signs in; success flushes what waited.
+	// The game-services tab signs in; success flushes what waited.
 	[Fact]
 	public void GooglePlaySignInSendsThePendingReports()
 	{
@@ -342,7 +338,7 @@ public class SocialTests
 		}
 	}
 
-	// J50 and the map's friends: the records friends pushed put each friend's avatar on the map at
+	// The friends' list and the map's friends: the records friends pushed put each friend's avatar on the map at
 	// the friend's level and the friends scored on the level into the list.
 	[Fact]
 	public void FriendsRecordsShowOnTheMapAndTheScoredOnesInTheListByScore()
@@ -435,7 +431,6 @@ public class SocialTests
 		}
 	}
 
-	// J51
 	[Fact]
 	public void InviteFriendsSendsTheRequestAndLogsIt()
 	{
@@ -456,7 +451,7 @@ public class SocialTests
 		}
 	}
 
-	// J52: a friend's ask, sent through the request dialog, and another's gift come into the Graph
+	// A friend's ask, sent through the request dialog, and another's gift come into the Graph
 	// inbox; Send answers the ask into the friend's inbox, and accepted requests leave the inbox.
 	[Fact]
 	public void AskingStampsTheFriendAndInboxRowsSendOrTakeEnergy()
@@ -510,7 +505,7 @@ public class SocialTests
 		}
 	}
 
-	// J53: same device, other progress in the cloud: the conflict popup; keeping local pushes it.
+	// Same device, other progress in the cloud: the conflict popup; keeping local pushes it.
 	[Fact]
 	public void ACloudConflictAsksAndKeepingLocalPushesIt()
 	{
@@ -547,7 +542,6 @@ public class SocialTests
 		}
 	}
 
-	// J54
 	[Fact]
 	public void FriendsDataIsFetchedOncePerInterval()
 	{
@@ -574,7 +568,6 @@ public class SocialTests
 		}
 	}
 
-	// J55
 	[Fact]
 	public void EveryThirdLevelCompleteShowsAnInterstitial()
 	{
@@ -614,7 +607,6 @@ public class SocialTests
 		Assert.Equal(0, DalrilinAdPrefs.Occurances["LevelLost"]);
 	}
 
-	// J56
 	[Fact]
 	public void NoRewardedVideoIsPlayedWithoutAnAd()
 	{
@@ -623,7 +615,6 @@ public class SocialTests
 		Assert.DoesNotContain("playAd", Logged(() => DalrilinAd.ShowVideo()));
 	}
 
-	// J57
 	[Fact]
 	public void LevelOneCompletesItsTapjoyAction()
 	{
