@@ -13,7 +13,6 @@ public class AchievementNotification : MonoBehaviour {
     Queue<string> titles = new Queue<string>();
     Queue<int> ranks = new Queue<int>();
 
-    public AchievementNotification() {}
 
     public void Show(string title, int rank) {
         titles.Enqueue(title);

@@ -192,7 +192,7 @@ class AchievementView : MonoBehaviour
   void RefreshProgress()
   {
     // A zero maximum divides to infinity or NaN in float rather than throwing.
-    progressBarProgress.Value = (float)progress / (float)progressMaximum;
+    progressBarProgress.Value = (float)progress / progressMaximum;
 
     if(progress >= progressMaximum)
     {

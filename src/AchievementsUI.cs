@@ -30,7 +30,7 @@ public class AchievementsUI : SingletonBehaviour<AchievementsUI>
   
   void Awake()
   {
-    Popup = global::Popup.Find("/Achievements/PopupAchievements");
+    Popup = Popup.Find("/Achievements/PopupAchievements");
 
     buttonGameServicesAchievements = GameObject.Find("/Achievements/PopupAchievements/TabGameServicesAchievements").GetComponent<tk2dUIItem>();
     spriteGameServicesAchievements = GameObject.Find("/Achievements/PopupAchievements/TabGameServicesAchievements/Icon").GetComponent<tk2dSprite>();
@@ -98,7 +98,7 @@ public class AchievementsUI : SingletonBehaviour<AchievementsUI>
     CurrencyHUD.Acquire();
     
     pageAchievements.transform.localPosition = new Vector3(0f, 0f, -1f);
-    SingletonBehaviour<AchievementsUI>.Instance.RefreshAchievements();
+    Instance.RefreshAchievements();
 
     DalrilinAnalytics.Log("Achievements", null);
   }
@@ -114,7 +114,7 @@ public class AchievementsUI : SingletonBehaviour<AchievementsUI>
 
     // Refreshing only while visible; Popup_OnShow refreshes anyway when it opens.
     if(Popup.IsVisible)
-      SingletonBehaviour<AchievementsUI>.Instance.RefreshAchievements();
+      Instance.RefreshAchievements();
   }
 
   void buttonGameServicesAchievements_OnClick()

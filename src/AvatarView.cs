@@ -77,7 +77,7 @@ public class AvatarView : MonoBehaviour
 	private void UseTexture(Texture texture)
 	{
 		tk2dSpriteCollectionSize tk2dSpriteCollectionSize = new tk2dSpriteCollectionSize();
-		tk2dSpriteCollectionSize.pixelsPerMeter = 1f * 100f;
+		tk2dSpriteCollectionSize.pixelsPerMeter = 100f;
 		spriteFromTexture.Create(tk2dSpriteCollectionSize, texture, tk2dBaseSprite.Anchor.MiddleCenter);
 	}
 }

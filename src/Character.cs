@@ -3,7 +3,7 @@ using System.Collections;
 
 public class Character : MonoBehaviour
 {
-    public static Character.Config config = new Character.Config();
+    public static Config config = new Config();
 
     public float Facing
     {

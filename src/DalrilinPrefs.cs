@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
 using UnityEngine;
-using Thread = System.Threading.Thread;
 
 public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 {
@@ -29,32 +28,32 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 
 	public static ReadOnlyCollection<IPrefs> All
 	{
-		get { return new ReadOnlyCollection<IPrefs>(DalrilinSingleton<DalrilinPrefs>.Instance.listPrefs); }
+		get { return new ReadOnlyCollection<IPrefs>(Instance.listPrefs); }
 	}
 	
 	public static void SaveAll()
 	{
-		for(int i = 0; i < DalrilinSingleton<DalrilinPrefs>.Instance.listPrefs.Count; i++)
+		for(int i = 0; i < Instance.listPrefs.Count; i++)
 		{
-			DalrilinSingleton<DalrilinPrefs>.Instance.Serialize(i);
+			Instance.Serialize(i);
 		}
 		
-		lock(DalrilinSingleton<DalrilinPrefs>.Instance.signal)
-			Monitor.Pulse(DalrilinSingleton<DalrilinPrefs>.Instance.signal);
+		lock(Instance.signal)
+			Monitor.Pulse(Instance.signal);
 	}
 	
 	public static void ClearAll()
 	{
-		for(int i = 0; i < DalrilinSingleton<DalrilinPrefs>.Instance.listData.Count; i++)
-			DalrilinSingleton<DalrilinPrefs>.Instance.listData[i] = "{}";
+		for(int i = 0; i < Instance.listData.Count; i++)
+			Instance.listData[i] = "{}";
 		
-		for(int i = 0; i < DalrilinSingleton<DalrilinPrefs>.Instance.listPrefs.Count; i++)
+		for(int i = 0; i < Instance.listPrefs.Count; i++)
 		{
-			DalrilinSingleton<DalrilinPrefs>.Instance.Deserialize(i);
+			Instance.Deserialize(i);
 		}
 		
-		lock(DalrilinSingleton<DalrilinPrefs>.Instance.signal)
-			Monitor.Pulse(DalrilinSingleton<DalrilinPrefs>.Instance.signal);
+		lock(Instance.signal)
+			Monitor.Pulse(Instance.signal);
 	}
 	
 	void Awake()
@@ -222,8 +221,8 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 			{
 				needsSave = false;
 				
-				lock(DalrilinSingleton<DalrilinPrefs>.Instance.signal)
-					Monitor.Pulse(DalrilinSingleton<DalrilinPrefs>.Instance.signal);
+				lock(Instance.signal)
+					Monitor.Pulse(Instance.signal);
 			}
 			
 			yield return timeAutoSave;
@@ -241,26 +240,26 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 		{
 			get
 			{
-				int ix = DalrilinSingleton<DalrilinPrefs>.Instance.listNames.IndexOf(name);
-				DalrilinSingleton<DalrilinPrefs>.Instance.Serialize(ix);
-				return DalrilinSingleton<DalrilinPrefs>.Instance.listData[DalrilinSingleton<DalrilinPrefs>.Instance.listNames.IndexOf(name)];
+				int ix = Instance.listNames.IndexOf(name);
+				Instance.Serialize(ix);
+				return Instance.listData[ix];
 			}
 
 			set
 			{
-				int ix = DalrilinSingleton<DalrilinPrefs>.Instance.listNames.IndexOf(name);
-				DalrilinSingleton<DalrilinPrefs>.Instance.listData[ix] = value;
-				DalrilinSingleton<DalrilinPrefs>.Instance.Deserialize(ix);
-				DalrilinSingleton<DalrilinPrefs>.Instance.needsSave = true;
+				int ix = Instance.listNames.IndexOf(name);
+				Instance.listData[ix] = value;
+				Instance.Deserialize(ix);
+				Instance.needsSave = true;
 			}
 		}
 
 		public IEnumerator<KeyValuePair<string, string>> GetEnumerator ()
 		{
-			for (int i = 0; i < DalrilinSingleton<DalrilinPrefs>.Instance.listNames.Count; i++)
+			for (int i = 0; i < Instance.listNames.Count; i++)
 			{
-				DalrilinSingleton<DalrilinPrefs>.Instance.Serialize(i);
-				yield return new KeyValuePair<string, string>(DalrilinSingleton<DalrilinPrefs>.Instance.listNames[i], DalrilinSingleton<DalrilinPrefs>.Instance.listData[i]);
+				Instance.Serialize(i);
+				yield return new KeyValuePair<string, string>(Instance.listNames[i], Instance.listData[i]);
 			}
 		}
 	}

@@ -62,7 +62,7 @@ public class DalrilinSocial : DalrilinSingleton<DalrilinSocial>
 	{
 		if(!Social.localUser.authenticated)
 		{
-			Social.localUser.Authenticate(DalrilinSingleton<DalrilinSocial>.Instance.Social_OnLeaderboardAuthenticateDone);
+			Social.localUser.Authenticate(Instance.Social_OnLeaderboardAuthenticateDone);
 			return;
 		}
 
@@ -73,7 +73,7 @@ public class DalrilinSocial : DalrilinSingleton<DalrilinSocial>
 	{
 		if(!Social.localUser.authenticated)
 		{
-			Social.localUser.Authenticate(DalrilinSingleton<DalrilinSocial>.Instance.Social_OnAchievementsAuthenticateDone);
+			Social.localUser.Authenticate(Instance.Social_OnAchievementsAuthenticateDone);
 			return;
 		}
 		
@@ -89,7 +89,7 @@ public class DalrilinSocial : DalrilinSingleton<DalrilinSocial>
 		
 		if(!Social.localUser.authenticated) return;
 
-		DalrilinSingleton<DalrilinSocial>.Instance.ReportHighscoreInternal(name, value);
+		Instance.ReportHighscoreInternal(name, value);
 	}
 	
 	public static void ReportAchievement(string name)
@@ -98,12 +98,12 @@ public class DalrilinSocial : DalrilinSingleton<DalrilinSocial>
 		
 		if(!Social.localUser.authenticated) return;
 
-		DalrilinSingleton<DalrilinSocial>.Instance.ReportAchievementInternal(name);
+		Instance.ReportAchievementInternal(name);
 	}
 	
 	public static void LoginWithFacebook()
 	{		
-		Coroutine.Create(DalrilinSingleton<DalrilinSocial>.Instance.CoroutineLogin());
+		Coroutine.Create(Instance.CoroutineLogin());
 	}
 	
 	public static void Logout()

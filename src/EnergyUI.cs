@@ -148,10 +148,10 @@ public class EnergyUI : SingletonBehaviour<EnergyUI> {
 	void RefreshEnergyLimitButton() {
 		// The offer hides once either extra 2 or extra 3 is owned.
 		if (Store.IsExtraPurchased(2) || Store.IsExtraPurchased(3)) {
-			this.labelIncreaseLimit.gameObject.SetActive(false);
+			this.labelIncreaseLimit.SetActive(false);
 			this.buyButtonIncreaseLimit.gameObject.SetActive(false);
 		} else {
-			this.labelIncreaseLimit.gameObject.SetActive(true);
+			this.labelIncreaseLimit.SetActive(true);
 			this.labelIncreaseLimitValue.text = "+" + Currency.config.energyLimitIncrease;
 			this.buyButtonIncreaseLimit.gameObject.SetActive(true);
 		}

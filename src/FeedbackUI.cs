@@ -22,7 +22,7 @@ public class FeedbackUI : SingletonBehaviour<FeedbackUI>
         buttonSend = GameObject.Find("/Feedback/PopupFeedback/ButtonSend").GetComponent<tk2dUIItem>();
         buttonClose = GameObject.Find("/Feedback/PopupFeedback/ButtonClose").GetComponent<tk2dUIItem>();
 
-        Popup = global::Popup.Find("/Feedback/PopupFeedback");
+        Popup = Popup.Find("/Feedback/PopupFeedback");
     }
 
     void OnEnable()

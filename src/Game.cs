@@ -56,7 +56,7 @@ public class Game : SingletonBehaviour<Game> {
 	public static int CurrentLevel { get; private set; }
 	public static int CurrentWave {
 		get {
-			var returnValue = SingletonBehaviour<Game>.Instance.currentWave;
+			var returnValue = Instance.currentWave;
 			var chancesSameLength = config.levels[CurrentLevel].chancesSame.Length;
 			if(returnValue >= chancesSameLength)
 				returnValue = chancesSameLength - 1;
@@ -64,48 +64,48 @@ public class Game : SingletonBehaviour<Game> {
 			// wave; e.g. 3 entries and currentWave 3 reads entry 2.
 			return returnValue;
 		}
-		private set { SingletonBehaviour<Game>.Instance.currentWave = value; }
+		private set { Instance.currentWave = value; }
 	}
 	/// <summary>
 	/// Uses the raw counter, not the clamped CurrentWave, so it turns false once the counter passes
 	/// the last entry.
 	/// </summary>
-	public static bool HasMoreWaves { get { return SingletonBehaviour<Game>.Instance.currentWave < config.levels[CurrentLevel].chancesSame.Length; } }
+	public static bool HasMoreWaves { get { return Instance.currentWave < config.levels[CurrentLevel].chancesSame.Length; } }
 	public static bool IsPaused {
-		get { return SingletonBehaviour<Game>.Instance.isPaused; }
+		get { return Instance.isPaused; }
 		set {
-			if(value == SingletonBehaviour<Game>.Instance.isPaused)
+			if(value == Instance.isPaused)
 				return;
-			SingletonBehaviour<Game>.Instance.isPaused = value;
+			Instance.isPaused = value;
 			// Disabling the behaviour stops Update, which is what halts the timer, loss checks and
 			// wave advance while paused.
-			if(SingletonBehaviour<Game>.Instance.isPaused) {
-				SingletonBehaviour<Game>.Instance.enabled = false;
+			if(Instance.isPaused) {
+				Instance.enabled = false;
 				OnPause();
 			}
 			else {
-				SingletonBehaviour<Game>.Instance.enabled = true;
+				Instance.enabled = true;
 				OnResume();
 			}
 		}
 	}
 	public static int Score {
-		get { return SingletonBehaviour<Game>.Instance.score; }
+		get { return Instance.score; }
 		set {
-			if(SingletonBehaviour<Game>.Instance.score == value)
+			if(Instance.score == value)
 				return;
-			SingletonBehaviour<Game>.Instance.score = value;
+			Instance.score = value;
 			
 			// Stars are recounted from scratch on every change; a score must strictly exceed a
 			// threshold, e.g. thresholds 100/200/300 and score 200 give 1 star.
 			var stars = 0;
 			for(var i = 0; i < 3; i++) {
 				// Assumes each level's scores array holds at least three entries.
-				if(SingletonBehaviour<Game>.Instance.score > config.levels[CurrentLevel].scores[i])
+				if(Instance.score > config.levels[CurrentLevel].scores[i])
 					stars++;
 			}
-			if(SingletonBehaviour<Game>.Instance.stars != stars) {
-				SingletonBehaviour<Game>.Instance.stars = stars;
+			if(Instance.stars != stars) {
+				Instance.stars = stars;
 				OnStarsChanged();
 			}
 			
@@ -115,86 +115,86 @@ public class Game : SingletonBehaviour<Game> {
 	public static GameObject Background { get; private set; }
 	public static Character Character { get; private set; }
 	public static int Combo {
-		get { return SingletonBehaviour<Game>.Instance.combo; }
+		get { return Instance.combo; }
 		set {
-			if(SingletonBehaviour<Game>.Instance.combo == value)
+			if(Instance.combo == value)
 				return;
 			
 			// Dropping the combo to zero awards a horseshoe for the combo just ended, so this runs
 			// before the stored value is overwritten.
 			if(value == 0) {
 				// Horseshoe
-				var i = Math.Min(SingletonBehaviour<Game>.Instance.combo, SingletonBehaviour<Game>.Instance.horseshoes.Count) - 1;
-				SingletonBehaviour<Game>.Instance.horseshoes[i]++;
+				var i = Math.Min(Instance.combo, Instance.horseshoes.Count) - 1;
+				Instance.horseshoes[i]++;
 				
 				var horseshoeAnim = (tk2dSprite)Instantiate(Prototypes.Horseshoes[i], LastComboPosition + new Vector3(0, 0, -3), Quaternion.identity);
 				GameFX.Special(horseshoeAnim, i);
 				DalrilinAudio.Play(Voice.voices[i]);
 			}
 			
-			SingletonBehaviour<Game>.Instance.combo = value;
+			Instance.combo = value;
 			OnComboChanged();
 			
-			Achievements.MadeCombo(SingletonBehaviour<Game>.Instance.combo);
-			Stats.Combo(SingletonBehaviour<Game>.Instance.combo);
+			Achievements.MadeCombo(Instance.combo);
+			Stats.Combo(Instance.combo);
 		}
 	}
 	public static Vector3 LastComboPosition { get; set; }
 	public static int Chain {
 		get {
-			return SingletonBehaviour<Game>.Instance.chain;
+			return Instance.chain;
 		}
 		set {
-			if(SingletonBehaviour<Game>.Instance.chain == value)
+			if(Instance.chain == value)
 				return;
-			SingletonBehaviour<Game>.Instance.chain = value;
+			Instance.chain = value;
 			OnChainChanged();
 			
-			Achievements.MadeChain(SingletonBehaviour<Game>.Instance.chain);
-			Stats.Chain(SingletonBehaviour<Game>.Instance.chain);
+			Achievements.MadeChain(Instance.chain);
+			Stats.Chain(Instance.chain);
 		}
 	}
-	public static int Stars { get { return SingletonBehaviour<Game>.Instance.stars; } }
-	public static List<int> Matched { get { return SingletonBehaviour<Game>.Instance.matched; } }
-	public static List<int> Horseshoes { get { return SingletonBehaviour<Game>.Instance.horseshoes; } }
+	public static int Stars { get { return Instance.stars; } }
+	public static List<int> Matched { get { return Instance.matched; } }
+	public static List<int> Horseshoes { get { return Instance.horseshoes; } }
 	public static float TimeRemaining {
-		get { return SingletonBehaviour<Game>.Instance.time; }
+		get { return Instance.time; }
 		set {
-			if(SingletonBehaviour<Game>.Instance.time == value)
+			if(Instance.time == value)
 				return;
-			SingletonBehaviour<Game>.Instance.time = value;
+			Instance.time = value;
 			OnTimeRemainingChanged();
 			
 			// Only timed levels in play end on the clock; a level with time 0 can never finish here
 			// even if the value goes negative, nor a paused one whose save-me counts the time up.
-			if(config.levels[CurrentLevel].time != 0 && !IsPaused && SingletonBehaviour<Game>.Instance.time <= 0)
-				SingletonBehaviour<Game>.Instance.FinishWithConditions();
+			if(config.levels[CurrentLevel].time != 0 && !IsPaused && Instance.time <= 0)
+				Instance.FinishWithConditions();
 		}
 	}
 	public static int ShotsRemaining {
-		get { return SingletonBehaviour<Game>.Instance.shots; }
+		get { return Instance.shots; }
 		set {
-			if(SingletonBehaviour<Game>.Instance.shots == value)
+			if(Instance.shots == value)
 				return;
-			SingletonBehaviour<Game>.Instance.shots = value;
+			Instance.shots = value;
 			OnShotsRemainingChanged();
 		}
 	}
 	public static int BubblesRemaining {
 		get {
-			var returnValue = SingletonBehaviour<Game>.Instance.bubbles;
+			var returnValue = Instance.bubbles;
 			// Counts bubbles on screen, bubbles still queued in every pathway, and bonus bubbles
 			// granted from outside.
 			for(var i = 0; i < Pathway.all.Count; i++)
 				returnValue += Pathway.all[i].BubblesRemaining;
-			returnValue += SingletonBehaviour<Game>.Instance.bubblesAdditional;
+			returnValue += Instance.bubblesAdditional;
 			
 			return returnValue;
 		}
 	}
 	public static int BubblesAdditional {
-		get { return SingletonBehaviour<Game>.Instance.bubblesAdditional; }
-		set { SingletonBehaviour<Game>.Instance.bubblesAdditional = value; }
+		get { return Instance.bubblesAdditional; }
+		set { Instance.bubblesAdditional = value; }
 	}
 	
 	
@@ -665,12 +665,9 @@ public class Game : SingletonBehaviour<Game> {
 		if(GamePrefs.Scores[CurrentLevel] < Score)
 			GamePrefs.Scores[CurrentLevel] = Score;
 		var sum = 0;
-		var max = 0;
 		// The reported total is the sum of the best scores over all levels.
 		for(var i = 0; i < GamePrefs.Scores.Count; i++) {
 			sum += GamePrefs.Scores[i];
-			if(GamePrefs.Scores[i] > max)
-				max = GamePrefs.Scores[i];
 		}
 		DalrilinSocial.ReportHighscore("Total Score", sum);
 		

@@ -13,21 +13,21 @@ class GameCatUI : SingletonBehaviour<GameCatUI>
 	/// Returns null for any status other than Playing, Failed or Complete, so callers must not wait
 	/// on it blindly.
 	/// </summary>
-	public static Coroutine Show(global::Status status)
+	public static Coroutine Show(Status status)
 	{
-		if (status == global::Status.Playing)
+		if (status == Status.Playing)
 		{
 			Game.GenerateObjectiveViews(Instance.cat.transform.FindChild("Tooltip/Objectives"), Game.CurrentLevel, false);
 			return Coroutine.Create(Instance, Instance.CoroutineShowCat(Instance.cat));
 		}
-		else if (status == global::Status.Failed)
+		else if (status == Status.Failed)
 		{
 			// Failed and Complete pass true to the objective views while Playing passes false, so
 			// the finished screens differ from the opening hint.
 			Game.GenerateObjectiveViews(Instance.catLose.transform.FindChild("Tooltip/Objectives"), Game.CurrentLevel, true);
 			return Coroutine.Create(Instance, Instance.CoroutineShowCat(Instance.catLose));
 		}
-		else if (status == global::Status.Complete)
+		else if (status == Status.Complete)
 		{
 			Game.GenerateObjectiveViews(Instance.catWin.transform.FindChild("Tooltip/Objectives"), Game.CurrentLevel, true);
 			return Coroutine.Create(Instance, Instance.CoroutineShowCat(Instance.catWin));

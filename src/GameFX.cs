@@ -107,7 +107,7 @@ public class GameFX : SingletonBehaviour<GameFX>
 			
 			// The move lasts 1 to 2 s but the droplet is destroyed after 1 s, so slower droplets
 			// vanish before reaching the full radius.
-			MoveCoroutine.Decelerate(water, position + n * radius * 1.0f, UnityEngine.Random.Range(1.0f, 2.0f));
+			MoveCoroutine.Decelerate(water, position + n * radius, UnityEngine.Random.Range(1.0f, 2.0f));
 
 			UnityEngine.Object.Destroy(water, 1);
 		}
@@ -156,7 +156,7 @@ public class GameFX : SingletonBehaviour<GameFX>
 		BigPoof(sprite.transform.position, Horseshoe.colors[ix]);
 		// Run on the Game singleton, so the animation does not depend on this object staying
 		// active.
-		Coroutine.Create(SingletonBehaviour<Game>.Instance, CoroutineSpecial(sprite));
+		Coroutine.Create(Game.Instance, CoroutineSpecial(sprite));
 	}
 	
 	static IEnumerator CoroutineSpecial(tk2dSprite sprite)

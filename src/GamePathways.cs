@@ -23,8 +23,8 @@ class GamePathways : SingletonBehaviour<GamePathways> {
 	// Public --------------------------------------------------------------------------------------
 	
 	public static void ChainSpeedModifier(float speedModifier, float time) {
-		((GamePathways)Instance).speedModifiers.Add(speedModifier);
-		((GamePathways)Instance).times.Add(time);
+		Instance.speedModifiers.Add(speedModifier);
+		Instance.times.Add(time);
 	}
 
 	// Functions -----------------------------------------------------------------------------------

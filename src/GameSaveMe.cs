@@ -12,7 +12,7 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 	// Public --------------------------------------------------------------------------------------
 	
 	public static Coroutine Wait() {
-		return ((GameSaveMe)Instance).coroutine;
+		return Instance.coroutine;
 	}
 	
 	public static void SaveMe() {
@@ -20,28 +20,28 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 		// shot limit of 0 has no such limit and skips that case. The reason codes are 1, 2, 3 and
 		// 0 respectively.
 		if (Game.config.levels[Game.CurrentLevel].time != 0 && Game.TimeRemaining <= 0) {
-			((GameSaveMe)Instance).coroutine = Coroutine.Create(((GameSaveMe)Instance), ((GameSaveMe)Instance).CoroutineTime());
+			Instance.coroutine = Coroutine.Create(Instance, Instance.CoroutineTime());
 			
 			DalrilinAnalytics.Log("SaveUsed", new System.Collections.Generic.Dictionary<string, string>{
 				{ "level",  Game.CurrentLevel + string.Empty },
 				{ "reason", 1 + string.Empty }
 			});
 		} else if (Game.config.levels[Game.CurrentLevel].shots != 0 && Game.ShotsRemaining <= 0) {
-			((GameSaveMe)Instance).coroutine = Coroutine.Create(((GameSaveMe)Instance), ((GameSaveMe)Instance).CoroutineShots());
+			Instance.coroutine = Coroutine.Create(Instance, Instance.CoroutineShots());
 
 			DalrilinAnalytics.Log("SaveUsed", new System.Collections.Generic.Dictionary<string, string>{
 				{ "level",  Game.CurrentLevel + string.Empty },
 				{ "reason", 2 + string.Empty }
 			});
 		} else if (PathwayBubble.all.Count <= 0) {
-			((GameSaveMe)Instance).coroutine = Coroutine.Create(((GameSaveMe)Instance), ((GameSaveMe)Instance).CoroutineBubbles());
+			Instance.coroutine = Coroutine.Create(Instance, Instance.CoroutineBubbles());
 
 			DalrilinAnalytics.Log("SaveUsed", new System.Collections.Generic.Dictionary<string, string>{
 				{ "level",  Game.CurrentLevel + string.Empty },
 				{ "reason", 3 + string.Empty }
 			});
 		} else {
-			((GameSaveMe)Instance).coroutine = Coroutine.Create(((GameSaveMe)Instance), ((GameSaveMe)Instance).CoroutineW());
+			Instance.coroutine = Coroutine.Create(Instance, Instance.CoroutineW());
 
 			DalrilinAnalytics.Log("SaveUsed", new System.Collections.Generic.Dictionary<string, string>{
 				{ "level",  Game.CurrentLevel + string.Empty },
@@ -58,7 +58,7 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 		float t = 0;
 
 		while (t < 1) {
-			Game.TimeRemaining = Mathf.Lerp(0, Game.config.levels[Game.CurrentLevel].saveMe.bonusTime, t / 1);
+			Game.TimeRemaining = Mathf.Lerp(0, Game.config.levels[Game.CurrentLevel].saveMe.bonusTime, t);
 			yield return null;
 			t += Time.deltaTime;
 		}
@@ -74,7 +74,7 @@ public class GameSaveMe : SingletonBehaviour<GameSaveMe> {
 		while (t < 1) {
 			// The cast truncates, so the shown count lags the lerp; the exact bonus is set after
 			// the loop.
-			Game.ShotsRemaining = (int)Mathf.Lerp(0, Game.config.levels[Game.CurrentLevel].saveMe.bonusShots, t / 1);
+			Game.ShotsRemaining = (int)Mathf.Lerp(0, Game.config.levels[Game.CurrentLevel].saveMe.bonusShots, t);
 			yield return null;
 			t += Time.deltaTime;
 		}

@@ -8,18 +8,18 @@ using System.Collections.Generic;
 /// </summary>
 public class GameShoot : SingletonBehaviour<GameShoot>
 {
-    public static GameShoot.Config config = new GameShoot.Config();
+    public static Config config = new Config();
 
     public static bool Blocked
     {
         get
         {
-            return SingletonBehaviour<GameShoot>.Instance.blocked;
+            return Instance.blocked;
         }
         set
         {
-            SingletonBehaviour<GameShoot>.Instance.blocked = value;
-            Game.Character.Muzzle.SetActive(!SingletonBehaviour<GameShoot>.Instance.blocked);
+            Instance.blocked = value;
+            Game.Character.Muzzle.SetActive(!Instance.blocked);
         }
     }
 
@@ -29,14 +29,14 @@ public class GameShoot : SingletonBehaviour<GameShoot>
     /// </summary>
     public static void LoadSpecialShot(GameObject shot)
     {
-        if (SingletonBehaviour<GameShoot>.Instance.projectile != null)
+        if (Instance.projectile != null)
         {
-            SingletonBehaviour<GameShoot>.Instance.stack.Add(SingletonBehaviour<GameShoot>.Instance.projectile);
-            SingletonBehaviour<GameShoot>.Instance.projectile.SetActive(false);
+            Instance.stack.Add(Instance.projectile);
+            Instance.projectile.SetActive(false);
         }
         shot.GetComponent<ShotBubble>().enabled = false;
-        SingletonBehaviour<GameShoot>.Instance.projectile = shot;
-        SingletonBehaviour<GameShoot>.Instance.RefreshPosition();
+        Instance.projectile = shot;
+        Instance.RefreshPosition();
         // In shot-limited levels the special shot is given back as an extra shot, so firing it
         // costs the player nothing.
         if (Game.config.levels[Game.CurrentLevel].mode == GameMode.Shots)
@@ -147,7 +147,7 @@ public class GameShoot : SingletonBehaviour<GameShoot>
         ShotBubble shot = projectile.UseComponent<ShotBubble>();
         shot.enabled = true;
 
-        if (SingletonBehaviour<GameShoot>.Instance.projectile.name.StartsWith("#"))
+        if (Instance.projectile.name.StartsWith("#"))
         {
             shot.AddComponent<MatchingBubble>();
             ammo.RemoveAt(0);
@@ -245,7 +245,7 @@ public class GameShoot : SingletonBehaviour<GameShoot>
             // While the intro runs, bubbles are still rolling in from negative W, so ones within
             // wInitialPercent of WMaximum behind the start count too; for WMaximum 100 and 0.2, W
             // must be at least -20.
-            if (SingletonBehaviour<GameIntro>.Instance.enabled)
+            if (GameIntro.Instance.enabled)
             {
                 constrain = -PathwayBubble.all[i].Pathway.WMaximum * Game.config.levels[Game.CurrentLevel].wInitialPercent;
             }
@@ -350,5 +350,4 @@ public class GameShoot : SingletonBehaviour<GameShoot>
     private GameObject projectile;
     private bool blocked;
     private bool lateStart;
-    private static Callback hw;
 }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GameSpecial : MonoBehaviour
 {
-    public static GameSpecial.Config config = new GameSpecial.Config();
+    public static Config config = new Config();
 
     private void Awake()
     {

@@ -34,16 +34,16 @@ public class GameUI : SingletonBehaviour<GameUI>
             // A condition of any other type leaves conditionView null and fails on the next line.
             if (condition is ScoreCondition)
             {
-                conditionView = (Game.Prototypes.Conditions.Score).Clone().GetComponent<ConditionView>();
+                conditionView = Game.Prototypes.Conditions.Score.Clone().GetComponent<ConditionView>();
             }
             else if (condition is ColorCondition)
             {
-                conditionView = (Game.Prototypes.Conditions.Color).Clone().GetComponent<ConditionView>();
+                conditionView = Game.Prototypes.Conditions.Color.Clone().GetComponent<ConditionView>();
                 conditionView.Icon = "Icon" + PathwayBubble.names[((ColorCondition)condition).color];
             }
             else if (condition is HorseshoeCondition)
             {
-                conditionView = (Game.Prototypes.Conditions.Horseshoe).Clone().GetComponent<ConditionView>();
+                conditionView = Game.Prototypes.Conditions.Horseshoe.Clone().GetComponent<ConditionView>();
                 conditionView.Icon = "Horseshoe" + ((HorseshoeCondition)condition).horseshoe;
             }
             conditionView.transform.parent = conditions.transform;
@@ -154,21 +154,21 @@ public class GameUI : SingletonBehaviour<GameUI>
         {
             float scoreRight = Game.config.levels[Game.CurrentLevel].scores[0];
             // A scores[0] of zero divides by zero here.
-            rotation = Mathf.Lerp(-210, -180, (float)Game.Score / scoreRight);
+            rotation = Mathf.Lerp(-210, -180, Game.Score / scoreRight);
         }
         else if (Game.Stars == 1)
         {
             float scoreSpan = Game.config.levels[Game.CurrentLevel].scores[1] - 
                 Game.config.levels[Game.CurrentLevel].scores[0];
             rotation = Mathf.Lerp(-180, -135, (Game.Score - Game.config.levels[Game.CurrentLevel].scores[0]) 
-                                  / (float)scoreSpan);
+                                  / scoreSpan);
         }
         else if (Game.Stars == 2)
         {
             float scoreSpan = Game.config.levels[Game.CurrentLevel].scores[2] - 
                 Game.config.levels[Game.CurrentLevel].scores[1];
             rotation = Mathf.Lerp(-135, -90, (Game.Score - Game.config.levels[Game.CurrentLevel].scores[1]) 
-                                  / (float)scoreSpan);
+                                  / scoreSpan);
         }
         else
         {

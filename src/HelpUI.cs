@@ -17,7 +17,7 @@ class HelpUI : SingletonBehaviour<HelpUI>
 	/// </summary>
 	private void Awake()
 	{
-		Popup = global::Popup.Find("/Help/PopupHelp");
+		Popup = Popup.Find("/Help/PopupHelp");
 		pageHelp = GameObject.Find("/Help/PopupHelp/Content/Help");
 		buttonClose = GameObject.Find("/Help/PopupHelp/ButtonClose").GetComponent<tk2dUIItem>();
 	}

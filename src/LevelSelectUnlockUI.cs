@@ -27,7 +27,7 @@ public class LevelSelectUnlockUI : SingletonBehaviour<LevelSelectUnlockUI>
 
 	private void Awake()
 	{
-		Popup = global::Popup.Find("/LevelSelect/PopupUnlock");
+		Popup = Popup.Find("/LevelSelect/PopupUnlock");
 		textMeshTitle = GameObject.Find("/LevelSelect/PopupUnlock/Title").GetComponent<tk2dTextMesh>();
 		textMeshText = GameObject.Find("/LevelSelect/PopupUnlock/Text").GetComponent<tk2dTextMesh>();
 		spriteFrame = GameObject.Find("/LevelSelect/PopupUnlock/Carved/Frame").GetComponent<tk2dSprite>();
@@ -54,7 +54,7 @@ public class LevelSelectUnlockUI : SingletonBehaviour<LevelSelectUnlockUI>
 		Popup.Hide();
 	}
 
-	private void Popup_OnShow(global::Popup popup)
+	private void Popup_OnShow(Popup popup)
 	{
 		// Fills the localized title format with the localized power-up name, using the key pattern
 		// "Store:PowerUps:<id>:Title".

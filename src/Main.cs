@@ -82,14 +82,14 @@ public class Main : SingletonBehaviour<Main>
     private void OnApplicationPause(bool pause)
     {
         // The paused flag stops duplicate Minimize/Maximize log entries.
-        if (pause == true & this.paused == false)
+        if (pause == true && this.paused == false)
         {
             DalrilinAnalytics.Log("Minimize");
 
             this.paused = true;
         }
 
-        else if (pause == false & this.paused == true)
+        else if (pause == false && this.paused == true)
         {
             DalrilinAnalytics.Log("Maximize");
 

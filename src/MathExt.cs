@@ -23,8 +23,7 @@ public static class MathExt
 		
 		float yint1 = s1.y - m1 * s1.x; // Y intercept of line1
 		float yint2 = s2.y - m2 * s2.x; // Y intercept of line 2 
-		Vector2 returnPt;
-		returnPt = new Vector2();
+		Vector2 returnPt = new Vector2();
 		// Intersection of the two infinite lines; the checks below keep it only if it falls within
 		// the x range of both segments.
 		returnPt.x = (yint2 - yint1) / (m1 - m2); // solve for x coordinate 

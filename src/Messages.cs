@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Diagnostics;
 
 /// <summary>
 /// Facebook app requests: fetches incoming requests and sends energy asks and gifts.

@@ -4,10 +4,6 @@ public class NetInterface
 {
     internal Dictionary<int, Callback<NetSocket, NetStream>> invokers = new Dictionary<int, Callback<NetSocket, NetStream>>();
 
-    public NetInterface()
-    {
-    }
-
     public void Fire(int eventID, NetSocket socket, NetStream stream)
     {
         if (!invokers.ContainsKey(eventID)) return;

@@ -15,9 +15,6 @@ public class ParseCloudSync : SingletonBehaviour<ParseCloudSync>
     public static Callback<string, string> OnConflict = (string a, string b) => { };
     public static Callback OnFriendsDataRefreshed = () => { };
 
-    static Callback<string, string> onConflict;
-    static Callback onFriendsDataRefreshed;
-
     [SerializeField]
     float timeReconnect = 5;
     [SerializeField]

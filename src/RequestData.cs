@@ -28,9 +28,4 @@ public class RequestData
         get;
         set;
     }
-
-	public RequestData()
-	{
-
-	}
 }

@@ -53,12 +53,12 @@ public class TooltipButton : MonoBehaviour {
 
 	IEnumerator CoroutineShowTooltip() {
 		tooltip.SetActive(true);
-		yield return FadeCoroutine.Fade(tooltip.gameObject, 0, 1, 0.5f);
+		yield return FadeCoroutine.Fade(tooltip, 0, 1, 0.5f);
 		// Any mouse or touch press anywhere closes the tooltip.
 		while (!Input.GetMouseButtonDown(0)) {
 			yield return null;
 		}
-		yield return FadeCoroutine.Fade(tooltip.gameObject, 1, 0, 0.5f);
+		yield return FadeCoroutine.Fade(tooltip, 1, 0, 0.5f);
 		tooltip.SetActive(false);
 	}
 }

@@ -12,7 +12,7 @@ public class Unlock
         public int[] unlockPowerUpAtLevel;
     }
 
-    public static Unlock.Config config = new Unlock.Config();
+    public static Config config = new Config();
 
     private static Queue<int> queue = new Queue<int>();
 
