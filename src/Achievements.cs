@@ -56,37 +56,37 @@ public class Achievements
   /// For "best value" achievements: progress only rises, and completion fires once, when the stored
   /// value first crosses the current tier's condition.
   /// </summary>
-  public static void SetProgress(int achievementID, int p)
+  public static void SetProgress(int achievementID, int progress)
   {
-    int at = AchievementsPrefs.Rank[achievementID];
+    int rank = AchievementsPrefs.Rank[achievementID];
     // Nothing is tracked after the last tier has been claimed.
-    if(at >= config.achievements[achievementID].conditions.Length)
+    if(rank >= config.achievements[achievementID].conditions.Length)
       return;
 
     int currentProgress = AchievementsPrefs.Progress[achievementID];
-    if(currentProgress < p)
+    if(currentProgress < progress)
     {
-      AchievementsPrefs.Progress[achievementID] = p;
+      AchievementsPrefs.Progress[achievementID] = progress;
 
-      int condition = config.achievements[achievementID].conditions[at];
-      if(currentProgress < condition && p >= condition)
-        AchievementComplete(achievementID, at);
+      int condition = config.achievements[achievementID].conditions[rank];
+      if(currentProgress < condition && progress >= condition)
+        AchievementComplete(achievementID, rank);
     }
   }
   /// <summary>
   /// For cumulative achievements; completion fires only on the call that crosses the condition, not
   /// on later calls past it.
   /// </summary>
-  public static void AddProgress(int achievementID, int p)
+  public static void AddProgress(int achievementID, int progress)
   {
-    int at = AchievementsPrefs.Rank[achievementID];
-    if(at >= config.achievements[achievementID].conditions.Length)
+    int rank = AchievementsPrefs.Rank[achievementID];
+    if(rank >= config.achievements[achievementID].conditions.Length)
       return;
 
-    int condition = config.achievements[achievementID].conditions[at];
+    int condition = config.achievements[achievementID].conditions[rank];
     int previousProgress = AchievementsPrefs.Progress[achievementID];
-    if((AchievementsPrefs.Progress[achievementID] += p) >= condition && previousProgress < condition)
-      AchievementComplete(achievementID, at);
+    if((AchievementsPrefs.Progress[achievementID] += progress) >= condition && previousProgress < condition)
+      AchievementComplete(achievementID, rank);
   }
   public static void ResetProgress(int achievementID)
   {

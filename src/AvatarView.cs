@@ -76,8 +76,8 @@ public class AvatarView : MonoBehaviour
 
 	private void UseTexture(Texture texture)
 	{
-		tk2dSpriteCollectionSize tk2dSpriteCollectionSize = new tk2dSpriteCollectionSize();
-		tk2dSpriteCollectionSize.pixelsPerMeter = 100f;
-		spriteFromTexture.Create(tk2dSpriteCollectionSize, texture, tk2dBaseSprite.Anchor.MiddleCenter);
+		tk2dSpriteCollectionSize collectionSize = new tk2dSpriteCollectionSize();
+		collectionSize.pixelsPerMeter = 100f;
+		spriteFromTexture.Create(collectionSize, texture, tk2dBaseSprite.Anchor.MiddleCenter);
 	}
 }

@@ -385,11 +385,11 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 		{
 			using (BinaryReader binaryReader = new BinaryReader(fileStream))
 			{
-				string readed, check;
+				string text, hash;
 				try
 				{
-					readed = binaryReader.ReadString();
-					check = binaryReader.ReadString();
+					text = binaryReader.ReadString();
+					hash = binaryReader.ReadString();
 				}
 				catch (EndOfStreamException)
 				{
@@ -397,11 +397,11 @@ public class DalrilinAd : DalrilinSingleton<DalrilinAd>
 				}
 				
 				// A hash that does not match the text rejects the file.
-				if (readed.ToSHA1() != check) {
+				if (text.ToSHA1() != hash) {
 					return false;
 				}
 				
-				this.Parse(readed);
+				this.Parse(text);
 			}
 		}
 

@@ -64,8 +64,8 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 		{
 			if (!type.IsSubclassOf(typeof(IPrefs))) continue;
 
-			FieldInfo instance = type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-			IPrefs prefs = (IPrefs)instance.GetValue(null);
+			FieldInfo instanceField = type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+			IPrefs prefs = (IPrefs)instanceField.GetValue(null);
 			string name = prefs.GetType().Name;
 			this.listPrefs.Add(prefs);
 			this.listNames.Add(name);
@@ -133,8 +133,8 @@ public class DalrilinPrefs : DalrilinSingleton<DalrilinPrefs>
 			IPrefs data = (IPrefs)serializer.Deserialize(JSON.Parse(listData[ix]), listPrefs[ix].GetType());
 			listPrefs[ix] = data;
 			
-			FieldInfo instance = listPrefs[ix].GetType().GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-			instance.SetValue(null, data);
+			FieldInfo instanceField = listPrefs[ix].GetType().GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+			instanceField.SetValue(null, data);
 		}
 		catch(JSON.Exception e)
 		{

@@ -21,7 +21,7 @@ public class Energy : MonoBehaviour {
 		} 
 	}
 
-	bool timer;
+	bool timerRunning;
 
 	void Awake() {
 		Currency_OnEnergyChanged();
@@ -34,10 +34,10 @@ public class Energy : MonoBehaviour {
 	void Currency_OnEnergyChanged() {
 		// The timer flag stops a second coroutine from starting. A saved start time of 0 means no
 		// period is running yet.
-		if (Currency.Energy < Currency.EnergyLimit && !this.timer) {
+		if (Currency.Energy < Currency.EnergyLimit && !this.timerRunning) {
             if (CurrencyPrefs.EnergyTime == 0)
             	CurrencyPrefs.EnergyTime = System.DateTime.Now.ToUnixTime();
-			this.timer = true;
+			this.timerRunning = true;
 			Coroutine.Create(this, CoroutineTimer());
 		}
 	}
@@ -60,6 +60,6 @@ public class Energy : MonoBehaviour {
 		}
 		// Reset to 0 so the next drop below the limit starts a fresh period.
 		CurrencyPrefs.EnergyTime = 0;
-		this.timer = false;
+		this.timerRunning = false;
 	}
 }

@@ -6,12 +6,12 @@ using UnityEngine;
 /// </summary>
 public class GameIntro : SingletonBehaviour<GameIntro>
 {
-	private bool shouldPlaySound;
+	private bool hasPlayedSound;
 
 	void OnEnable()
 	{
 		// Resetting here lets the wave sound play once more each time the intro is re-enabled.
-		shouldPlaySound = false;
+		hasPlayedSound = false;
 	}
 
 	void OnDisable()
@@ -31,10 +31,10 @@ public class GameIntro : SingletonBehaviour<GameIntro>
 			return;
 		}
 
-		if (!shouldPlaySound)
+		if (!hasPlayedSound)
 		{
 			DalrilinAudio.Play("Wave");
-			shouldPlaySound = true;
+			hasPlayedSound = true;
 		}
 
 		for (int i = 0; i < PathwayBubble.all.Count; i++)

@@ -12,7 +12,7 @@ public class GameLevelLostUI : SingletonBehaviour<GameLevelLostUI> {
 	// Privates ------------------------------------------------------------------------------------
 	
 	private tk2dTextMesh textMeshCurrentLevel;
-	private tk2dTextMesh textmeshScore;
+	private tk2dTextMesh textMeshScore;
 	private tk2dUIItem buttonStore;
 	private tk2dUIItem buttonMenu;
 	private tk2dUIItem buttonRestart;
@@ -25,7 +25,7 @@ public class GameLevelLostUI : SingletonBehaviour<GameLevelLostUI> {
 		Popup = Popup.Find("/Game/PopupLevelLost");
 		
 		textMeshCurrentLevel = GameObject.Find("/Game/PopupLevelLost/Content/CurrentLevel").GetComponent<tk2dTextMesh>();
-		textmeshScore        = GameObject.Find("/Game/PopupLevelLost/Content/Rewards/Score").GetComponent<tk2dTextMesh>();
+		textMeshScore        = GameObject.Find("/Game/PopupLevelLost/Content/Rewards/Score").GetComponent<tk2dTextMesh>();
 		buttonStore          = GameObject.Find("/Game/PopupLevelLost/Content/ButtonStore").GetComponent<tk2dUIItem>();
 		buttonMenu           = GameObject.Find("/Game/PopupLevelLost/Content/ButtonMenu").GetComponent<tk2dUIItem>();
 		buttonRestart        = GameObject.Find("/Game/PopupLevelLost/Content/ButtonRestart").GetComponent<tk2dUIItem>();
@@ -71,7 +71,7 @@ public class GameLevelLostUI : SingletonBehaviour<GameLevelLostUI> {
 		DalrilinAd.ShowInterstitial( "LevelLost" );
 		DalrilinAudio.Play( "Lose" );
         textMeshCurrentLevel.text = string.Format(DalrilinLocale.Get("Game:Level"), Game.CurrentLevel + 1);
-		textmeshScore.text        = Game.Score + string.Empty;
+		textMeshScore.text        = Game.Score + string.Empty;
 		
 		// Social promo
 		SocialUI.Level = Game.CurrentLevel;

@@ -15,12 +15,12 @@ public static class GameObjectExt
 	/// <summary>
 	/// Returns the component of the given type, adding it first if the object has none.
 	/// </summary>
-	public static Type UseComponent<Type>(this GameObject self) where Type : Component
+	public static T UseComponent<T>(this GameObject self) where T : Component
 	{
-		Type component = self.GetComponent<Type>();
+		T component = self.GetComponent<T>();
 
 		if (component == null)
-			component = self.AddComponent<Type>();
+			component = self.AddComponent<T>();
 
 		return component;
 	}

@@ -241,19 +241,19 @@ public class GameShoot : SingletonBehaviour<GameShoot>
             if (PathwayBubble.all[i].Pathway == null)
                 continue;
 
-            float constrain;
+            float wMinimum;
             // While the intro runs, bubbles are still rolling in from negative W, so ones within
             // wInitialPercent of WMaximum behind the start count too; for WMaximum 100 and 0.2, W
             // must be at least -20.
             if (GameIntro.Instance.enabled)
             {
-                constrain = -PathwayBubble.all[i].Pathway.WMaximum * Game.config.levels[Game.CurrentLevel].wInitialPercent;
+                wMinimum = -PathwayBubble.all[i].Pathway.WMaximum * Game.config.levels[Game.CurrentLevel].wInitialPercent;
             }
             else
             {
-                constrain = 0;
+                wMinimum = 0;
             }
-            if (PathwayBubble.all[i].W < constrain)
+            if (PathwayBubble.all[i].W < wMinimum)
                 continue;
 
             // The colour id is the number in the object name after the leading '#'.

@@ -41,13 +41,13 @@ class HelpUI : SingletonBehaviour<HelpUI>
 		Popup.Hide();
 	}
 
-	private void Popup_OnShow(Popup arg0)
+	private void Popup_OnShow(Popup popup)
 	{
 		// Resets the help page position every time the popup opens.
 		pageHelp.transform.localPosition = new Vector3(0.0f, 0.0f, -1.0f);
 	}
 
-	private void Popup_OnHide(Popup arg0)
+	private void Popup_OnHide(Popup popup)
 	{
 	}
 }

@@ -89,7 +89,7 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 	private void OnEnable()
 	{
 		DalrilinSocial.OnFacebookLoginSuccess += DalrilinSocial_OnFacebookLoginSuccess;
-		ParseCloudSync.OnFriendsDataRefreshed += ParseCloud_OnFriendsDataRefresh;
+		ParseCloudSync.OnFriendsDataRefreshed += ParseCloudSync_OnFriendsDataRefreshed;
 		WheelOfFortune.OnCostChanged += WheelOfFortune_OnCostChanged;
 		toggleMenu.OnToggle += toggleMenu_OnToggle;
 		buttonStore.OnClick += buttonStore_OnClick;
@@ -103,7 +103,7 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 	private void OnDisable()
 	{
 		DalrilinSocial.OnFacebookLoginSuccess -= DalrilinSocial_OnFacebookLoginSuccess;
-		ParseCloudSync.OnFriendsDataRefreshed -= ParseCloud_OnFriendsDataRefresh;
+		ParseCloudSync.OnFriendsDataRefreshed -= ParseCloudSync_OnFriendsDataRefreshed;
 		WheelOfFortune.OnCostChanged -= WheelOfFortune_OnCostChanged;
 		toggleMenu.OnToggle -= toggleMenu_OnToggle;
 		buttonStore.OnClick -= buttonStore_OnClick;
@@ -153,7 +153,7 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 			// If already logged in at start, the login and friends handlers are run directly,
 			// since those events may have fired before this screen subscribed.
 			DalrilinSocial_OnFacebookLoginSuccess();
-			ParseCloud_OnFriendsDataRefresh();
+			ParseCloudSync_OnFriendsDataRefreshed();
 		}
 		else
 		{
@@ -200,7 +200,7 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 		WheelOfFortune_OnCostChanged();
 	}
 
-	private void ParseCloud_OnFriendsDataRefresh()
+	private void ParseCloudSync_OnFriendsDataRefreshed()
 	{
 		// Rebuilds all friend avatars from scratch on each refresh. The player's own frame is
 		// reused, not destroyed.
@@ -344,8 +344,8 @@ public class LevelSelectUI : SingletonBehaviour<LevelSelectUI>
 		levelMe = levelMe < buttonsLevels.Count ? levelMe : buttonsLevels.Count - 1;
 		// Shifts the map so the current level button sits at the origin.
 		map.transform.position -= buttonsLevels[levelMe].transform.position;
-		int count = Math.Min(buttonsLevels.Count, Game.config.levels.Length) - 1;
-		float y = buttonsLevels[count].transform.localPosition.y;
+		int lastIndex = Math.Min(buttonsLevels.Count, Game.config.levels.Length) - 1;
+		float y = buttonsLevels[lastIndex].transform.localPosition.y;
 		// The drag limit is set 2 units below the height of the last playable level's button. The
 		// clouds are placed 5 units beyond it.
 		map.min = new Vector3(0.0f, -(y + 2.0f), 0.0f);

@@ -85,10 +85,10 @@ public class NetSocket : MonoBehaviour
         Awake();
     }
 
-    public void Send(NetStream d)
+    public void Send(NetStream stream)
     {
         SocketAsyncEventArgs args = new SocketAsyncEventArgs();
-        args.SetBuffer(d.Data, 0, d.Size + 4);
+        args.SetBuffer(stream.Data, 0, stream.Size + 4);
         args.Completed += Send_OnCompleted;
 
         if (!socket.SendAsync(args)) Send_OnCompleted(socket, args);
@@ -98,16 +98,16 @@ public class NetSocket : MonoBehaviour
 
     private static NetStream streamTemporary = new NetStream();
 
-    public void Receive(NetStream d)
+    public void Receive(NetStream stream)
     {
-        d.Seek(0);
-        if (!HasMessage) { d.Resize(0); return; }
+        stream.Seek(0);
+        if (!HasMessage) { stream.Resize(0); return; }
 
         int expected = Expected;
         int available = Available;
-        d.Resize(expected);
+        stream.Resize(expected);
 
-        Array.Copy(buffer, 4, d.Data, 4, expected);
+        Array.Copy(buffer, 4, stream.Data, 4, expected);
         if (expected < available) Array.Copy(buffer, 4 + expected, buffer, 0, available - expected);
         size -= expected + 4;
     }

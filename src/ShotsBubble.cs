@@ -6,7 +6,7 @@ using UnityEngine;
 public class ShotsBubble : MonoBehaviour {
 	public class Config {
 		/// <summary>
-		/// The combo that adds one to the chain.
+		/// The combo at which one such bubble is added to the chain.
 		/// </summary>
 		public int requiredCombo;
 		public int shots;

@@ -17,10 +17,10 @@ public class SocialUI : SingletonBehaviour<SocialUI>
 
     private GameObject notConnected;
     private tk2dUIItem buttonFacebook;
-    private tk2dTextMesh textMeshAmount1;
+    private tk2dTextMesh textMeshAmountFacebook;
     private PlayerView playerViewMe;
 
-    private tk2dTextMesh textMeshAmount2;
+    private tk2dTextMesh textMeshAmountOffer;
     private tk2dUIItem buttonNotNow;
     private tk2dUIItem buttonSignIn;
 
@@ -65,12 +65,12 @@ public class SocialUI : SingletonBehaviour<SocialUI>
 
         notConnected = GameObject.Find("/Social/PopupFacebook/Offset/NotConnected");
         buttonFacebook = GameObject.Find("/Social/PopupFacebook/Offset/NotConnected/ButtonFacebook").GetComponent<tk2dUIItem>();
-        textMeshAmount1 = GameObject.Find("/Social/PopupFacebook/Offset/NotConnected/Amount").GetComponent<tk2dTextMesh>();
+        textMeshAmountFacebook = GameObject.Find("/Social/PopupFacebook/Offset/NotConnected/Amount").GetComponent<tk2dTextMesh>();
         // The object name is matched literally by Find, so it must stay exactly as the scene names
         // it, character for character.
         playerViewMe = GameObject.Find("/Social/PopupFacebook/Offset/NotConnected/Ме").GetComponent<PlayerView>();
 
-        textMeshAmount2 = GameObject.Find("/Social/PopupOffer/Amount").GetComponent<tk2dTextMesh>();
+        textMeshAmountOffer = GameObject.Find("/Social/PopupOffer/Amount").GetComponent<tk2dTextMesh>();
         buttonNotNow = GameObject.Find("/Social/PopupOffer/ButtonNotNow").GetComponent<tk2dUIItem>();
         buttonSignIn = GameObject.Find("/Social/PopupOffer/ButtonSignIn").GetComponent<tk2dUIItem>();
 
@@ -181,14 +181,14 @@ public class SocialUI : SingletonBehaviour<SocialUI>
 
             if (CurrencyPrefs.HasRewardedForFacebook)
             {
-                textMeshAmount1.gameObject.SetActive(false);
+                textMeshAmountFacebook.gameObject.SetActive(false);
             }
             else
             {
-                textMeshAmount1.gameObject.SetActive(true);
+                textMeshAmountFacebook.gameObject.SetActive(true);
                 // Reward entry 1 is the one shown for signing in; the amount label is hidden once
                 // that reward was already granted.
-                textMeshAmount1.text = "+" + Currency.config.freeGemRewards[1].amount;
+                textMeshAmountFacebook.text = "+" + Currency.config.freeGemRewards[1].amount;
             }
 
             playerViewMe.Name = "Me";
@@ -214,12 +214,12 @@ public class SocialUI : SingletonBehaviour<SocialUI>
     {
         if (CurrencyPrefs.HasRewardedForFacebook)
         {
-            textMeshAmount2.gameObject.SetActive(false);
+            textMeshAmountOffer.gameObject.SetActive(false);
         }
         else
         {
-            textMeshAmount2.gameObject.SetActive(true);
-            textMeshAmount2.text = "+" + Currency.config.freeGemRewards[1].amount;
+            textMeshAmountOffer.gameObject.SetActive(true);
+            textMeshAmountOffer.text = "+" + Currency.config.freeGemRewards[1].amount;
         }
     }
     private void PopupOffer_OnHide(Popup popup) { }

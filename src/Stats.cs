@@ -11,14 +11,14 @@ public class Stats
         StatsPrefs.Games++;
     }
 
-    public static void Points(int x)
+    public static void Points(int amount)
     {
-        StatsPrefs.Points += x;
+        StatsPrefs.Points += amount;
     }
 
-    public static void Stars(int x)
+    public static void Stars(int amount)
     {
-        StatsPrefs.Stars += x;
+        StatsPrefs.Stars += amount;
     }
 
     public static void LevelWon()
@@ -36,56 +36,56 @@ public class Stats
         StatsPrefs.Matches += count;
     }
 
-    public static void Combo(int x)
+    public static void Combo(int value)
     {
         int highestCombo = StatsPrefs.HighestCombo;
 
         // Combo only records a new maximum. Equal or lower values change nothing and leave the
         // prefs clean.
-        if (x > highestCombo)
-            StatsPrefs.HighestCombo = x;
+        if (value > highestCombo)
+            StatsPrefs.HighestCombo = value;
     }
 
-    public static void Chain(int x)
+    public static void Chain(int value)
     {
         int highestChain = StatsPrefs.HighestChain;
 
-        if (x > highestChain)
-            StatsPrefs.HighestChain = x;
+        if (value > highestChain)
+            StatsPrefs.HighestChain = value;
     }
 
     /// <summary>
     /// Fractional seconds are truncated on every call, so many short calls lose up to almost one
     /// second each. For example, ten calls of 0.9 add 0.
     /// </summary>
-    public static void PlayTime(float x)
+    public static void PlayTime(float amount)
     {
-        StatsPrefs.PlayTime += (int)x;
+        StatsPrefs.PlayTime += (int)amount;
     }
 
-    public static void EnergySpent(int x)
+    public static void EnergySpent(int amount)
     {
-        StatsPrefs.EnergySpent += x;
+        StatsPrefs.EnergySpent += amount;
     }
 
-    public static void CoinsCollected(int x)
+    public static void CoinsCollected(int amount)
     {
-        StatsPrefs.CoinsCollected += x;
+        StatsPrefs.CoinsCollected += amount;
     }
 
-    public static void CoinsSpent(int x)
+    public static void CoinsSpent(int amount)
     {
-        StatsPrefs.CoinsSpent += x;
+        StatsPrefs.CoinsSpent += amount;
     }
 
-    public static void GemsCollected(int x)
+    public static void GemsCollected(int amount)
     {
-        StatsPrefs.GemsCollected += x;
+        StatsPrefs.GemsCollected += amount;
     }
 
-    public static void GemsSpent(int x)
+    public static void GemsSpent(int amount)
     {
-        StatsPrefs.GemsSpent += x;
+        StatsPrefs.GemsSpent += amount;
     }
 
     public static void PowerUpUsed()
