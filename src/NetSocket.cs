@@ -79,10 +79,13 @@ public class NetSocket : MonoBehaviour
 
     public void Disconnect()
     {
-        socket.Close(3000);
+        // The next socket is made before this one closes, so that the receive the close ends is
+        // known as the old socket's and not taken for an error of the next connection.
+        Socket closed = socket;
+        Awake();
+        closed.Close(3000);
         size = 0;
         OnDisconnect(this);
-        Awake();
     }
 
     public void Send(NetStream stream)
@@ -172,6 +175,7 @@ public class NetSocket : MonoBehaviour
 
     private void Receive_OnCompleted(object sender, SocketAsyncEventArgs args)
     {
+        if (sender != socket) return;
         // Zero bytes received means the peer closed the connection.
         if (args.SocketError != SocketError.Success || args.BytesTransferred == 0) { errorOccured = true; return; }
 

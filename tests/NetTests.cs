@@ -80,12 +80,17 @@ public class NetTests
 		Assert.NotEqual(0u, user);
 		Assert.Equal(AuthenticationType.Device, DalrilinNet.AuthenticationType);
 
-		// A lost connection signs out; the game reconnects by itself. The server knows the device
-		// again, then asks for its device info, which the game sends.
+		// A lost connection signs out; the game reconnects by itself, once. The server knows the
+		// device again, then asks for its device info, which the game sends.
+		int disconnects = 0;
+		Callback<NetSocket> onDisconnect = s => disconnects++;
+		DalrilinNet.Socket.OnDisconnect += onDisconnect;
 		DalrilinNet.Socket.Disconnect();
 		Assert.False(DalrilinNet.IsAuthenticated);
 		string device = "[GameServer]: Device " + SystemInfo.deviceUniqueIdentifier + ": " + SystemInfo.deviceModel + ", ";
 		SocialTests.Logged(Authenticate, log => log.Contains(device));
+		DalrilinNet.Socket.OnDisconnect -= onDisconnect;
+		Assert.Equal(1, disconnects);
 		Assert.True(DalrilinNet.IsAuthenticated);
 		Assert.Equal(user, DalrilinNet.UserID);
 	}
