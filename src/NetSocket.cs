@@ -79,16 +79,19 @@ public class NetSocket : MonoBehaviour
 
     public void Disconnect()
     {
-        socket.Close(3000);
+        // The next socket is made before this one closes, so that the receive the close ends is
+        // known as the old socket's and not taken for an error of the next connection.
+        Socket closed = socket;
+        Awake();
+        closed.Close(3000);
         size = 0;
         OnDisconnect(this);
-        Awake();
     }
 
-    public void Send(NetStream d)
+    public void Send(NetStream stream)
     {
         SocketAsyncEventArgs args = new SocketAsyncEventArgs();
-        args.SetBuffer(d.Data, 0, d.Size + 4);
+        args.SetBuffer(stream.Data, 0, stream.Size + 4);
         args.Completed += Send_OnCompleted;
 
         if (!socket.SendAsync(args)) Send_OnCompleted(socket, args);
@@ -98,16 +101,16 @@ public class NetSocket : MonoBehaviour
 
     private static NetStream streamTemporary = new NetStream();
 
-    public void Receive(NetStream d)
+    public void Receive(NetStream stream)
     {
-        d.Seek(0);
-        if (!HasMessage) { d.Resize(0); return; }
+        stream.Seek(0);
+        if (!HasMessage) { stream.Resize(0); return; }
 
         int expected = Expected;
         int available = Available;
-        d.Resize(expected);
+        stream.Resize(expected);
 
-        Array.Copy(buffer, 4, d.Data, 4, expected);
+        Array.Copy(buffer, 4, stream.Data, 4, expected);
         if (expected < available) Array.Copy(buffer, 4 + expected, buffer, 0, available - expected);
         size -= expected + 4;
     }
@@ -172,6 +175,7 @@ public class NetSocket : MonoBehaviour
 
     private void Receive_OnCompleted(object sender, SocketAsyncEventArgs args)
     {
+        if (sender != socket) return;
         // Zero bytes received means the peer closed the connection.
         if (args.SocketError != SocketError.Success || args.BytesTransferred == 0) { errorOccured = true; return; }
 

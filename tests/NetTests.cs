@@ -71,7 +71,6 @@ public class NetTests
 			return new[] { reader.ReadString(), reader.ReadString() };
 	}
 
-	// J06
 	[Fact]
 	public void ConnectsAndAuthenticatesWithTheDevice()
 	{
@@ -81,17 +80,22 @@ public class NetTests
 		Assert.NotEqual(0u, user);
 		Assert.Equal(AuthenticationType.Device, DalrilinNet.AuthenticationType);
 
-		// A lost connection signs out; the game reconnects by itself. The server knows the device
-		// again, then asks for its device info, which the game sends.
+		// A lost connection signs out; the game reconnects by itself, once. The server knows the
+		// device again, then asks for its device info, which the game sends.
+		int disconnects = 0;
+		Callback<NetSocket> onDisconnect = s => disconnects++;
+		DalrilinNet.Socket.OnDisconnect += onDisconnect;
 		DalrilinNet.Socket.Disconnect();
 		Assert.False(DalrilinNet.IsAuthenticated);
 		string device = "[GameServer]: Device " + SystemInfo.deviceUniqueIdentifier + ": " + SystemInfo.deviceModel + ", ";
 		SocialTests.Logged(Authenticate, log => log.Contains(device));
+		DalrilinNet.Socket.OnDisconnect -= onDisconnect;
+		Assert.Equal(1, disconnects);
 		Assert.True(DalrilinNet.IsAuthenticated);
 		Assert.Equal(user, DalrilinNet.UserID);
 	}
 
-	// Rule of J06: a connection the server closes is a disconnect, and the next connection starts a
+	// A connection the server closes is a disconnect, and the next connection starts a
 	// fresh stream, with nothing left of the last one's unfinished message.
 	[Fact]
 	public void AClosedConnectionDisconnectsAndTheNextStartsAFreshStream()
@@ -132,7 +136,6 @@ public class NetTests
 		}
 	}
 
-	// J04
 	[Fact]
 	public void ServerConfigReplacesTheBundledConfig()
 	{
@@ -157,13 +160,12 @@ public class NetTests
 		Assert.Equal(coins, Currency.config.coinsDefault);
 	}
 
-	// J05
 	[Fact]
 	public void AdConfigFromTheServerDecidesTheInterstitials()
 	{
 		World.Start();
 		string bundled = Bundled("ads_Android Google.json");
-		string changed = bundled.Replace("\"occurrences\": [", "\"occurrences\": [\n\t\t{\"name\": \"J05\", \"every\": 2},");
+		string changed = bundled.Replace("\"occurrences\": [", "\"occurrences\": [\n\t\t{\"name\": \"Interstitial\", \"every\": 2},");
 		Assert.NotEqual(bundled, changed);
 		try
 		{
@@ -173,11 +175,11 @@ public class NetTests
 
 			// Unknown to the bundled config, the counter would only rise; the served one shows an ad
 			// on every second call and starts counting again.
-			DalrilinAdPrefs.Occurances["J05"] = 0;
-			DalrilinAd.ShowInterstitial("J05");
-			Assert.Equal(1, DalrilinAdPrefs.Occurances["J05"]);
-			DalrilinAd.ShowInterstitial("J05");
-			Assert.Equal(0, DalrilinAdPrefs.Occurances["J05"]);
+			DalrilinAdPrefs.Occurances["Interstitial"] = 0;
+			DalrilinAd.ShowInterstitial("Interstitial");
+			Assert.Equal(1, DalrilinAdPrefs.Occurances["Interstitial"]);
+			DalrilinAd.ShowInterstitial("Interstitial");
+			Assert.Equal(0, DalrilinAdPrefs.Occurances["Interstitial"]);
 		}
 		finally
 		{
@@ -186,20 +188,19 @@ public class NetTests
 		}
 	}
 
-	// J07
 	[Fact]
 	public void AnalyticsEventsAreQueuedAndSent()
 	{
 		Authenticate();
-		DalrilinAnalytics.Log("J07", new Dictionary<string, string> { { "level", "3" } });
+		DalrilinAnalytics.Log("LevelStart", new Dictionary<string, string> { { "level", "3" } });
 		Assert.True(DalrilinAnalyticsPrefs.HasPendingEvents);
-		Assert.Contains(DalrilinAnalyticsPrefs.List, e => e.name == "J07" && e.arguments["level"] == "3");
+		Assert.Contains(DalrilinAnalyticsPrefs.List, e => e.name == "LevelStart" && e.arguments["level"] == "3");
 
 		UntilThreads(() => !DalrilinAnalyticsPrefs.HasPendingEvents);
 		Assert.Empty(DalrilinAnalyticsPrefs.List);
 	}
 
-	// Rule of J04-J07: the wire format of every type UserREC sends.
+	// The wire format of every type UserREC sends.
 	[Fact]
 	public void NetStreamCarriesEveryTypeUserRECSends()
 	{
