@@ -141,7 +141,7 @@ public class NetSocket : MonoBehaviour
             Interface.Fire(eventID, this, streamTemporary);
         }
 
-        if (Expected < 0) { size = 0; Disconnect(); return; }
+        if (Expected < 0) { Disconnect(); return; }
 
         if (!waitingForReceive) ReceiveInternal();
     }
